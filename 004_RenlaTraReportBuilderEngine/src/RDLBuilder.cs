@@ -4,6 +4,7 @@ using System.Text;
 using RenlaTra.ReportBuilder.Library;
 using System.Xml;
 using System.IO;
+using RenlaTra.AddOns.Common.CRMMetaServiceLink;
 using RenlaTra.ReportBuilder.CrmProxy;
 
 namespace RenlaTra.ReportBuilder.Engine
@@ -78,7 +79,7 @@ namespace RenlaTra.ReportBuilder.Engine
         public string GetReportDefinition()
         {
             CRMHelper.InitCrmService();
-            RenlaTra.ReportBuilder.CrmProxy.MetadataService crmMetaService = CRMHelper.InitCrmMetaService();
+            MetadataService crmMetaService = CRMHelper.InitCrmMetaService();
             Reports crmReportsService = CRMHelper.InitCrmReportsService();
 
             XmlDocument xmlFetchDoc = new XmlDocument();

@@ -1,9 +1,5 @@
 using System;
 
-using RenlaTra.ReportBuilder.Design.Dom;
-using RenlaTra.ReportBuilder.Design.Interactivity;
-using RenlaTra.ReportBuilder.Library.XmlHelpers;
-using RenlaTra.ReportBuilder.Library.Irs.Crm;
 namespace RenlaTra.ReportBuilder.Engine
 {
     /// <summary>

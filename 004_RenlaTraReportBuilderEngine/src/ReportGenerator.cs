@@ -7,7 +7,7 @@ using System.Xml;
 using System.Xml.Xsl;
 using System.Xml.XPath;
 
-using RenlaTra.ReportBuilder.CrmProxy;
+using RenlaTra.AddOns.Common.CRMServiceLink;
 using RenlaTra.ReportBuilder.Design;
 using RenlaTra.ReportBuilder.Library;
 using RenlaTra.ReportBuilder.Engine.ReportingServices2005;

@@ -7,6 +7,8 @@ using System.Globalization;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
 
+using RenlaTra.AddOns.Common.CRMServiceLink;
+using RenlaTra.AddOns.Common.CRMMetaServiceLink;
 using RenlaTra.ReportBuilder.CrmProxy;
 
 namespace RenlaTra.ReportBuilder.Library

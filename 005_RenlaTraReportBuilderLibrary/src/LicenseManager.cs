@@ -8,7 +8,7 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
 
-using RenlaTra.ReportBuilder.CrmProxy;
+using RenlaTra.AddOns.Common.CRMServiceLink;
 
 namespace RenlaTra.ReportBuilder.Library
 {

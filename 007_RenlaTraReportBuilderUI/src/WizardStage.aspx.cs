@@ -1,3 +1,4 @@
+using RenlaTra.AddOns.Common.CRMServiceLink;
 using RenlaTra.ReportBuilder.Library;
 using System;
 using System.IO;
@@ -16,10 +17,10 @@ namespace RenlaTra.ReportBuilder.UI
             bool canCreateReport = false;
 
             //Get user privileges
-            CrmProxy.CrmService service = CRMHelper.InitCrmService();
-            CrmProxy.RetrieveUserPrivilegesRequest retrieveUserPrivileges = new CrmProxy.RetrieveUserPrivilegesRequest();
+            CrmService service = CRMHelper.InitCrmService();
+            RetrieveUserPrivilegesRequest retrieveUserPrivileges = new RetrieveUserPrivilegesRequest();
             retrieveUserPrivileges.UserId = CRMHelper.WhoAmI(service).UserId;
-            CrmProxy.RetrieveUserPrivilegesResponse userPrivilegesResponse = (CrmProxy.RetrieveUserPrivilegesResponse)service.Execute(retrieveUserPrivileges);
+            RetrieveUserPrivilegesResponse userPrivilegesResponse = (RetrieveUserPrivilegesResponse)service.Execute(retrieveUserPrivileges);
 
             //Search for privilege create report
             for (int i = 0; i < userPrivilegesResponse.RolePrivileges.Length; i++)

@@ -25,9 +25,9 @@ namespace RenlaTra.ReportBuilder.UI
 				string templateTypeName = this.Request.Params["Template"];
 			
 				Templates templateProvider = new Templates();
-				// Only body-located fields are loaded here, while steps 4_1 and 4_2 ask for all
-				// locations of the same template.
-				XmlDocument xmlDoc = templateProvider.GetLayoutXml(templateTypeName, FieldLocation.Body);
+				// Only header fields are loaded here, while steps 4_1 and 4_2 ask for the data
+				// section and step 5 for the footer of the same template.
+				XmlDocument xmlDoc = templateProvider.GetLayoutXml(templateTypeName, FieldLocation.Header);
     
 				Stream xslStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStep3.xsl"); 
 				XslCompiledTransform xsltRenderer = new XslCompiledTransform();

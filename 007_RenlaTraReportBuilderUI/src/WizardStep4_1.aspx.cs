@@ -24,7 +24,7 @@ namespace RenlaTra.ReportBuilder.UI
 				string templateTypeName = this.Request.Params["Template"];
 			
 				Templates templateProvider = new Templates();
-				XmlDocument xmlDoc = templateProvider.GetLayoutXml(templateTypeName, FieldLocation.All);
+				XmlDocument xmlDoc = templateProvider.GetLayoutXml(templateTypeName, FieldLocation.DataSection);
     
 				Stream xslStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStep4_1.xsl");
 				XslCompiledTransform xsltRenderer = new XslCompiledTransform();

@@ -21,9 +21,8 @@ namespace RenlaTra.ReportBuilder.UI
 				string templateTypeName = this.Request.Params["Template"];
 			
 				Templates templateProvider = new Templates();
-				// All field locations are loaded, because the chart step needs every field as a
-				// candidate for its data and category values.
-				XmlDocument xmlDoc = templateProvider.GetLayoutXml(templateTypeName, FieldLocation.All);
+				// The data section fields of the template are loaded for the chart step.
+				XmlDocument xmlDoc = templateProvider.GetLayoutXml(templateTypeName, FieldLocation.DataSection);
     
 				Stream xslStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStep4_2.xsl");
 				XslCompiledTransform xsltRenderer = new XslCompiledTransform();

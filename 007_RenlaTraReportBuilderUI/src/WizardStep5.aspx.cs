@@ -17,7 +17,7 @@ namespace RenlaTra.ReportBuilder.UI
                 string template = Request.Params["Template"];
 
                 Templates templateDesigner = new Templates();
-                XmlDocument vData = templateDesigner.GetLayoutXml(template, FieldLocation.DataLayout);
+                XmlDocument vData = templateDesigner.GetLayoutXml(template, FieldLocation.Footer);
 
                 System.IO.Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStep3.xsl");
                 XslCompiledTransform xslt = new XslCompiledTransform();
