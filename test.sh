@@ -1,5 +1,7 @@
 #!/usr/bin/env bash
-# Builds and runs the tests (net48 xunit under Mono).
+# Builds, starts the program (start.sh), runs the tests (net48 xunit under Mono) against it, stops it.
 set -euo pipefail
 cd "$(dirname "$0")"
+bash start.sh
+trap 'bash stop.sh' EXIT
 dotnet test tests/RenlaTra.Tests
