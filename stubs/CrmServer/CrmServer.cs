@@ -16,6 +16,8 @@ namespace CrmServerStandIn
             {
                 if (path.EndsWith("/mscrmservices/2006/crmservice.asmx"))
                     CrmService.Process(context, Soap.ReadBody(context.Request));
+                else if (path.EndsWith("/advancedfind/advfind.aspx"))
+                    AdvancedFind.Process(context);
                 else
                     context.Response.StatusCode = 404;
             }
