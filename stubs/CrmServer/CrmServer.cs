@@ -16,6 +16,18 @@ namespace CrmServerStandIn
             {
                 if (path.EndsWith("/mscrmservices/2006/crmservice.asmx"))
                     CrmService.Process(context, Soap.ReadBody(context.Request));
+                else if (path.EndsWith("/mscrmservices/2006/metadataservice.asmx"))
+                    Metadata.Process(context, Soap.ReadBody(context.Request));
+                else if (path.EndsWith("/appwebservices/reports.asmx"))
+                    Reports.Process(context, Soap.ReadBody(context.Request));
+                else if (path.EndsWith("/crmreports/reportproperty.aspx"))
+                    ReportProperty.Process(context);
+                else if (path.EndsWith(".gif"))
+                {
+                    // The CRM's own images (toolbar icons and the like) are blank placeholders here.
+                    context.Response.ContentType = "image/gif";
+                    context.Response.BinaryWrite(Soap.BlankGif);
+                }
                 else if (path.EndsWith("/advancedfind/advfind.aspx"))
                     AdvancedFind.Process(context);
                 else

@@ -1,8 +1,10 @@
 // Part of the CRM server stand-in: reading SOAP requests and writing SOAP answers and faults.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Web;
 using System.Xml;
+using System.Xml.Serialization;
 
 namespace CrmServerStandIn
 {
@@ -32,14 +34,34 @@ namespace CrmServerStandIn
             return null;
         }
 
-        /// <summary>Writes a SOAP answer whose body holds the given XML.</summary>
-        public static void Write(HttpResponse response, string bodyXml)
+        /// <summary>Writes a SOAP answer whose body (and header, if any) holds the given XML.</summary>
+        public static void Write(HttpResponse response, string bodyXml, string headerXml = null)
         {
             response.ContentType = "text/xml; charset=utf-8";
             response.Write("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"" + EnvelopeNs +
-                "\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\"><soap:Body>" +
+                "\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\">" +
+                (headerXml == null ? "" : "<soap:Header>" + headerXml + "</soap:Header>") + "<soap:Body>" +
                 bodyXml + "</soap:Body></soap:Envelope>");
         }
+
+        static readonly Dictionary<string, XmlSerializer> serializers = new Dictionary<string, XmlSerializer>();
+
+        /// <summary>An object as XML, under the given element name and namespace, with no declaration.</summary>
+        public static string Serialize(object value, string element, string ns)
+        {
+            string key = value.GetType().FullName + " " + element + " " + ns;
+            XmlSerializer serializer;
+            lock (serializers)
+                if (!serializers.TryGetValue(key, out serializer))
+                    serializers[key] = serializer = new XmlSerializer(value.GetType(), new XmlRootAttribute(element) { Namespace = ns });
+            var sw = new StringWriter();
+            using (var w = XmlWriter.Create(sw, new XmlWriterSettings { OmitXmlDeclaration = true }))
+                serializer.Serialize(w, value);
+            return sw.ToString();
+        }
+
+        /// <summary>A blank GIF image, for the images that are not here.</summary>
+        public static readonly byte[] BlankGif = Convert.FromBase64String("R0lGODlhAQABAIAAAAAAAP///yH5BAEAAAAALAAAAAABAAEAAAICRAEAOw==");
 
         /// <summary>Writes the answer of a wrapped call that returns one value.</summary>
         public static void WriteResult(HttpResponse response, string method, string ns, string resultXml)
