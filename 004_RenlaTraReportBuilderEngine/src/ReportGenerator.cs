@@ -364,7 +364,9 @@ namespace RenlaTra.ReportBuilder.Engine
             formRequest.AddField("ReportSource", "0");
             formRequest.AddField("crmFormReportSource", "0");
             formRequest.AddFile("reportTemplate", filename, "application/octet-stream", reportData);
-            formRequest.GetResponse();
+            // The answer is not read, but it must be closed, or its connection stays taken and later
+            // requests to the CRM wait for one.
+            formRequest.GetResponse().Close();
         }
     }
 }
