@@ -17,7 +17,7 @@ dotnet build RenlaTra.slnx -v q -nologo >"$run/build.log" 2>&1 || { cat "$run/bu
 out() { echo "$top/$1/bin/Debug/net48"; }
 
 # The site, one folder an application.
-rm -rf "$site"
+rm -rf "$site" "$run/eventlog" "$run/addons"
 mkdir -p "$site/bin" "$site/App_Data" "$site/ReportBuilder/bin" "$site/ReportServer/bin" \
          "$site/RenlaTra/Common/bin" "$site/RenlaTra/ClickOnce/_images" "$run/addons" "$run/eventlog" "$run/nginx/tmp"
 cp "$(out stubs/CrmServer)"/*.dll "$site/bin/"

@@ -4,4 +4,5 @@ set -euo pipefail
 cd "$(dirname "$0")"
 bash start.sh
 trap 'bash stop.sh' EXIT
-dotnet test tests/RenlaTra.Tests
+# The tests set registry values as the program reads them (Mono keeps the registry as files).
+MONO_REGISTRY_PATH=$(pwd)/run/registry dotnet test tests/RenlaTra.Tests

@@ -60,7 +60,7 @@ namespace RenlaTra.AddOns.Common
 							{
 								string dataFolder = Path.GetFullPath(Utils.GetInstalledFolder + "Data\\");
 								string userFile = Path.GetFullPath(dataFolder + Request.Params["userid"] + ".dat");
-								if (string.Equals(Path.GetDirectoryName(userFile) + "\\", dataFolder, StringComparison.OrdinalIgnoreCase))
+								if (string.Equals(Path.GetDirectoryName(userFile) + Path.DirectorySeparatorChar, dataFolder, StringComparison.OrdinalIgnoreCase))
 									localFile = userFile;
 							}
 							break;

@@ -28,6 +28,10 @@ namespace CrmServerStandIn
                     context.Response.ContentType = "image/gif";
                     context.Response.BinaryWrite(Soap.BlankGif);
                 }
+                else if (path.EndsWith("/mscrmservices/bizuser.srf"))
+                    BizUserService.Process(context, Soap.ReadBody(context.Request));
+                else if (path.EndsWith("/edit.aspx"))
+                    EditPage.Process(context);
                 else if (path.EndsWith("/advancedfind/advfind.aspx"))
                     AdvancedFind.Process(context);
                 else

@@ -20,11 +20,11 @@ namespace Microsoft.Crm.Platform.Proxy
             return (CUserAuth)Invoke("WhoAmI", new object[0])[0];
         }
 
-        /// <summary>The business of a user, as XML text holding an organizationid element with a name attribute.</summary>
+        /// <summary>The business unit of a user, as XML text holding an organizationid element with a name attribute.</summary>
         [SoapDocumentMethod(Namespace + "/RetrieveBusiness", RequestNamespace = Namespace, ResponseNamespace = Namespace)]
-        public string RetrieveBusiness(CUserAuth userAuth, Guid businessId)
+        public string RetrieveBusiness(CUserAuth userAuth, Guid userId)
         {
-            return (string)Invoke("RetrieveBusiness", new object[] { userAuth, businessId })[0];
+            return (string)Invoke("RetrieveBusiness", new object[] { userAuth, userId })[0];
         }
     }
 

@@ -17,13 +17,45 @@ namespace RenlaTra.Tests
         public const string Author = "a1e0d5c2-6f1b-4c39-9d54-2b8f0e7c1a01";
         public const string ReadOnlyUser = "b2f1e6d3-7a2c-4d4a-8e65-3c9f1f8d2b02";
 
-        public static string Root
+        /// <summary>The checkout's run folder, where start.sh lays the site out.</summary>
+        public static string Run
         {
             get
             {
                 var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
                 while (!File.Exists(Path.Combine(dir.FullName, "RenlaTra.slnx"))) dir = dir.Parent;
-                return Path.Combine(dir.FullName, "run", "site");
+                return Path.Combine(dir.FullName, "run");
+            }
+        }
+
+        public static string Root { get { return Path.Combine(Run, "site"); } }
+
+        /// <summary>The add-ons' install folder (the registry's InstallPath).</summary>
+        public static string AddOns { get { return Path.Combine(Run, "addons"); } }
+
+        /// <summary>The text of the event log entries written so far.</summary>
+        public static string EventLog()
+        {
+            var text = new System.Text.StringBuilder();
+            string dir = Path.Combine(Run, "eventlog");
+            if (Directory.Exists(dir))
+                foreach (string file in Directory.GetFiles(dir, "*.log", SearchOption.AllDirectories))
+                    text.Append(File.ReadAllText(file));
+            return text.ToString();
+        }
+
+        /// <summary>
+        /// Sets a value of HKEY_LOCAL_MACHINE, which Mono keeps under MONO_REGISTRY_PATH (test.sh points
+        /// it at the program's), and restarts the CRM site's application so that it reads it again.
+        /// </summary>
+        public static void SetMachineValue(string key, string name, string value, bool restartCrm)
+        {
+            using (var k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key))
+                k.SetValue(name, value);
+            if (restartCrm)
+            {
+                File.SetLastWriteTimeUtc(Path.Combine(Root, "web.config"), DateTime.UtcNow);
+                System.Threading.Thread.Sleep(2000); // the web host sees the change and unloads the application
             }
         }
 
