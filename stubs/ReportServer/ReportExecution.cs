@@ -53,7 +53,7 @@ namespace ReportServerStandIn
             throw new InvalidOperationException("No report definition was loaded for this execution.");
         }
 
-        static string Info(string id, XmlDocument report)
+        static string Info(string id)
         {
             return "<HasSnapshot>false</HasSnapshot><NeedsProcessing>false</NeedsProcessing><NumPages>1</NumPages><ExecutionID>" +
                 id + "</ExecutionID><ReportPath />";
@@ -75,10 +75,11 @@ namespace ReportServerStandIn
                     id = Guid.NewGuid().ToString("N");
                     lock (executions) executions[id] = report;
                     header = "<ExecutionHeader xmlns=\"" + Ns + "\"><ExecutionID>" + id + "</ExecutionID></ExecutionHeader>";
-                    body = "<executionInfo>" + Info(id, report) + "</executionInfo><warnings />";
+                    body = "<executionInfo>" + Info(id) + "</executionInfo><warnings />";
                     break;
                 case "GetExecutionInfo":
-                    body = "<executionInfo>" + Info(id, Execution(id)) + "</executionInfo>";
+                    Execution(id);
+                    body = "<executionInfo>" + Info(id) + "</executionInfo>";
                     break;
                 case "Render":
                     string[] streams;
