@@ -193,9 +193,9 @@ namespace RenlaTra.AddOns.Common
 				
 				// User Settings File
 				//
-				string url3 = string.Format("{0}/RenlaTra/Common/Page.aspx?sync=user&userid={1}", this.webAppUrl, this.userID);
+				string url3 = string.Format("{0}/RenlaTra/Common/Page.aspx?sync=user&userid={1}", this.webAppUrl, new Guid(this.userID).ToString());
 
-				string localSettingsFile = Utils.GetInstalledFolder + "Data\\" + this.userID + ".dat";
+				string localSettingsFile = Utils.GetInstalledFolder + "Data\\" + new Guid(this.userID).ToString() + ".dat";
 				string tempSettingsFile = Environment.GetFolderPath(Environment.SpecialFolder.InternetCache) + "\\" + "F7DD7D1D-719C-4CFA-84E1-851C11DCCBA6.tmp"; 
 
 				if (System.IO.File.Exists(localSettingsFile))
