@@ -24,7 +24,7 @@ cp "$(out stubs/CrmServer)"/*.dll "$site/bin/"
 cp stubs/CrmServer/web.config "$site/"
 cp stubs/CrmServer/App_Data/crm.xml "$site/App_Data/"
 cp "$(out 007_RenlaTraReportBuilderUI)"/*.dll "$site/ReportBuilder/bin/"
-cp 007_RenlaTraReportBuilderUI/web.config "$site/ReportBuilder/"
+cp 007_RenlaTraReportBuilderUI/web.config 007_RenlaTraReportBuilderUI/c360Icon.gif "$site/ReportBuilder/"
 cp "$(out 002_RenlaTraAddOnsCommon)"/*.dll "$site/RenlaTra/Common/bin/"
 cp 002_RenlaTraAddOnsCommon/web.config "$site/RenlaTra/Common/"
 if [ -d stubs/ReportServer ]; then
