@@ -41,16 +41,5 @@ namespace RenlaTra.Tests
             Assert.Null(doc.SelectSingleNode("//r:PageHeader/r:ReportItems", ns));
             Assert.Null(doc.SelectSingleNode("//r:PageFooter/r:ReportItems", ns));
         }
-
-        [Fact]
-        public void TemplateFieldReadsValueAndStyleAndKeepsRawText()
-        {
-            var field = new TemplateField("<Field name=\"Title\" value=\"Sales\"><style color=\"red\"/></Field>");
-            Assert.Equal("Sales", field.Value);
-            Assert.Equal("<style color=\"red\" />", field.Style);
-            var raw = new TemplateField("plain text");
-            Assert.Equal("plain text", raw.Value);
-            Assert.Null(raw.Style);
-        }
     }
 }

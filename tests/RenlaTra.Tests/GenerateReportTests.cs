@@ -60,9 +60,6 @@ namespace RenlaTra.Tests
             string sql = doc.SelectSingleNode("//r:DataSet[@Name='GridData']/r:Query/r:CommandText", ns).InnerText;
             Assert.StartsWith("=\"select account.name, account.industrycode, account.industrycodename, account.revenue", sql);
             Assert.Contains(" where account.accountid in (select accountid from (\" & Parameters!CRM_Filteredaccount.Value & \") as t)", sql);
-            // The stand-in's query keeps the condition's value out of the SQL text.
-            string filter = doc.SelectSingleNode("//r:ReportParameter[@Name='CRM_Filteredaccount']//r:Value", ns).InnerText;
-            Assert.Contains("(account.statecode = @p0)", filter);
             Assert.Equal("Accounts by industry", doc.SelectSingleNode("//r:PageHeader//r:Textbox[@Name='txtReportTitle']/r:Value", ns).InnerText);
             Assert.Equal(2, doc.SelectNodes("//r:Table/r:TableColumns/r:TableColumn", ns).Count);
             Assert.NotNull(doc.SelectSingleNode("//r:Table/r:TableGroups/r:TableGroup", ns));

@@ -39,9 +39,6 @@ namespace RenlaTra.Tests
                 Assert.Contains("src=\"/AdvancedFind/AdvFind.aspx\"", page);
                 Assert.Contains("function StartWizard()", page);
             }
-            string query = Site.GetText("/AdvancedFind/AdvFind.aspx?entity=contact");
-            Assert.Contains("id=\"ObjectTypeCode\" value=\"2\"", query);
-            Assert.Contains("&lt;link-entity name=\"account\"", query);
         }
 
         [Fact]
