@@ -17,8 +17,7 @@ namespace CrmServerStandIn
             if (call.LocalName == "WhoAmI")
             {
                 var auth = new CUserAuth { UserId = new Guid(user.GetAttribute("id")), BusinessId = new Guid(user.GetAttribute("businessunitid")) };
-                Soap.Write(context.Response, "<WhoAmIResponse xmlns=\"" + BizUser.Namespace + "\">" +
-                    Soap.Serialize(auth, "WhoAmIResult", BizUser.Namespace) + "</WhoAmIResponse>");
+                Soap.WriteResponse(context.Response, "WhoAmI", BizUser.Namespace, Soap.Serialize(auth, "WhoAmIResult", BizUser.Namespace));
             }
             else if (call.LocalName == "RetrieveBusiness")
             {

@@ -3,7 +3,6 @@
 // businessunit, RetrieveLicenseCount), answered from crm.xml. Any other request gets a SOAP fault.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Web;
 using System.Xml;
 using System.Xml.Serialization;
@@ -15,18 +14,13 @@ namespace CrmServerStandIn
     {
         const string Ns = "http://schemas.microsoft.com/crm/2006/WebServices";
         static readonly XmlSerializer requestSerializer = new XmlSerializer(typeof(Request), new XmlRootAttribute("Request") { Namespace = Ns });
-        static readonly XmlSerializer responseSerializer = new XmlSerializer(typeof(Response), new XmlRootAttribute("Response") { Namespace = Ns });
 
         public static void Process(HttpContext context, XmlElement call)
         {
             if (call.LocalName != "Request")
                 throw new NotSupportedException("The CRM stand-in answers only Execute, not " + call.LocalName + ".");
             var request = (Request)requestSerializer.Deserialize(new XmlNodeReader(call));
-            Response response = Execute(request, new CrmData());
-            var sw = new StringWriter();
-            using (var w = XmlWriter.Create(sw, new XmlWriterSettings { OmitXmlDeclaration = true }))
-                responseSerializer.Serialize(w, response);
-            Soap.Write(context.Response, sw.ToString());
+            Soap.Write(context.Response, Soap.Serialize(Execute(request, new CrmData()), "Response", Ns, typeof(Response)));
         }
 
         static Response Execute(Request request, CrmData data)

@@ -39,8 +39,7 @@ namespace CrmServerStandIn
                 ObjectTypeCode = int.Parse(entity.GetAttribute("objecttypecode")),
                 Attributes = attributes.ToArray()
             };
-            Soap.Write(context.Response, "<RetrieveEntityMetadataResponse xmlns=\"" + Ns + "\">" +
-                Soap.Serialize(metadata, "RetrieveEntityMetadataResult", Ns) + "</RetrieveEntityMetadataResponse>");
+            Soap.WriteResponse(context.Response, "RetrieveEntityMetadata", Ns, Soap.Serialize(metadata, "RetrieveEntityMetadataResult", Ns));
         }
     }
 }

@@ -46,14 +46,18 @@ namespace CrmServerStandIn
 
         static readonly Dictionary<string, XmlSerializer> serializers = new Dictionary<string, XmlSerializer>();
 
-        /// <summary>An object as XML, under the given element name and namespace, with no declaration.</summary>
-        public static string Serialize(object value, string element, string ns)
+        /// <summary>
+        /// An object as XML, under the given element name and namespace, with no declaration; serialized
+        /// as the given type (its own by default), so that a base type writes the object's xsi:type.
+        /// </summary>
+        public static string Serialize(object value, string element, string ns, Type type = null)
         {
-            string key = value.GetType().FullName + " " + element + " " + ns;
+            type = type ?? value.GetType();
+            string key = type.FullName + " " + element + " " + ns;
             XmlSerializer serializer;
             lock (serializers)
                 if (!serializers.TryGetValue(key, out serializer))
-                    serializers[key] = serializer = new XmlSerializer(value.GetType(), new XmlRootAttribute(element) { Namespace = ns });
+                    serializers[key] = serializer = new XmlSerializer(type, new XmlRootAttribute(element) { Namespace = ns });
             var sw = new StringWriter();
             using (var w = XmlWriter.Create(sw, new XmlWriterSettings { OmitXmlDeclaration = true }))
                 serializer.Serialize(w, value);
@@ -63,10 +67,16 @@ namespace CrmServerStandIn
         /// <summary>A blank GIF image, for the images that are not here.</summary>
         public static readonly byte[] BlankGif = Convert.FromBase64String("R0lGODlhAQABAIAAAAAAAP///yH5BAEAAAAALAAAAAABAAEAAAICRAEAOw==");
 
+        /// <summary>Writes the answer of a wrapped call: its response element, holding the given XML.</summary>
+        public static void WriteResponse(HttpResponse response, string method, string ns, string innerXml, string headerXml = null)
+        {
+            Write(response, string.Format("<{0}Response xmlns=\"{1}\">{2}</{0}Response>", method, ns, innerXml), headerXml);
+        }
+
         /// <summary>Writes the answer of a wrapped call that returns one value.</summary>
         public static void WriteResult(HttpResponse response, string method, string ns, string resultXml)
         {
-            Write(response, string.Format("<{0}Response xmlns=\"{1}\"><{0}Result>{2}</{0}Result></{0}Response>", method, ns, resultXml));
+            WriteResponse(response, method, ns, string.Format("<{0}Result>{1}</{0}Result>", method, resultXml));
         }
 
         public static void WriteFault(HttpResponse response, string message)

@@ -29,14 +29,11 @@ namespace ReportServerStandIn
                     context.Response.StatusCode = 404;
                     return;
                 }
-                var envelope = new XmlDocument();
-                envelope.XmlResolver = null;
-                envelope.Load(context.Request.InputStream);
-                var ns = new XmlNamespaceManager(envelope.NameTable);
+                XmlElement call = Soap.ReadBody(context.Request);
+                var ns = new XmlNamespaceManager(call.OwnerDocument.NameTable);
                 ns.AddNamespace("soap", Soap.EnvelopeNs);
                 ns.AddNamespace("rs", Ns);
-                var call = (XmlElement)envelope.SelectSingleNode("/soap:Envelope/soap:Body/*", ns);
-                XmlNode header = envelope.SelectSingleNode("/soap:Envelope/soap:Header/rs:ExecutionHeader/rs:ExecutionID", ns);
+                XmlNode header = call.OwnerDocument.SelectSingleNode("/soap:Envelope/soap:Header/rs:ExecutionHeader/rs:ExecutionID", ns);
                 Answer(context.Response, call, header == null ? null : header.InnerText);
             }
             catch (Exception e)
@@ -96,7 +93,7 @@ namespace ReportServerStandIn
                 default:
                     throw new NotSupportedException("The report server stand-in does not answer " + call.LocalName + ".");
             }
-            Soap.Write(response, "<" + call.LocalName + "Response xmlns=\"" + Ns + "\">" + body + "</" + call.LocalName + "Response>", header);
+            Soap.WriteResponse(response, call.LocalName, Ns, body, header);
         }
 
         /// <summary>The report as an HTML fragment: no data source is reached, so no data rows.</summary>
