@@ -81,10 +81,12 @@ namespace RenlaTra.AddOns.Common
 					EventLog.CreateEventSource(source, "RenlaTra");
 				}
 
-				var log = new EventLog();
-				log.Source = source;
-				log.Log = "RenlaTra";
-				log.WriteEntry(message, msgType);
+				using (var log = new EventLog())
+				{
+					log.Source = source;
+					log.Log = "RenlaTra";
+					log.WriteEntry(message, msgType);
+				}
 			}
 			catch
 			{
@@ -126,6 +128,7 @@ namespace RenlaTra.AddOns.Common
 						if (reqsource != null)
 						{
 							sourceLevel = int.Parse(reqsource.GetValue("LogLevel", "0").ToString());
+							reqsource.Close();
 						}
 						else
 						{
@@ -145,6 +148,7 @@ namespace RenlaTra.AddOns.Common
 					{
 						result = maxLevel;
 					}
+					regkey.Close();
 				}
 			}
 			catch

@@ -54,16 +54,16 @@ namespace RenlaTra.AddOns.Common
 				{
 					this.isLaptopEdition = localMachineKey == null;
 					this.isDesktopEdition = currentUserKey.GetValue("LightClient", "0").ToString() == "1";
-					this.isOnline = currentUserKey.GetValue("RCOffline").ToString() == "0";
-					this.businessUnitID = currentUserKey.GetValue("BusinessId").ToString();
-					this.orgID = currentUserKey.GetValue("OrgId").ToString();
-					this.userID = currentUserKey.GetValue("UserId").ToString();
+					this.isOnline = Convert.ToString(currentUserKey.GetValue("RCOffline")) == "0";
+					this.businessUnitID = Convert.ToString(currentUserKey.GetValue("BusinessId"));
+					this.orgID = Convert.ToString(currentUserKey.GetValue("OrgId"));
+					this.userID = Convert.ToString(currentUserKey.GetValue("UserId"));
 					this.database = currentUserKey.GetValue("database", "").ToString();
 					this.metabase = currentUserKey.GetValue("metabase", "").ToString();
 					this.databaseConnectionString = GetConnectionString(this.database);
 					this.metabaseConnectionString = GetConnectionString(this.metabase);
-					this.webAppUrl = currentUserKey.GetValue("WebAppUrl").ToString();
-					this.serverUrl = currentUserKey.GetValue("ServerUrl").ToString();
+					this.webAppUrl = Convert.ToString(currentUserKey.GetValue("WebAppUrl"));
+					this.serverUrl = Convert.ToString(currentUserKey.GetValue("ServerUrl"));
 				}
 			}
 			catch {}
@@ -81,11 +81,15 @@ namespace RenlaTra.AddOns.Common
 				{
 					this.ticksConfig = Convert.ToInt64(IKey.GetValue("TicksConfig", "0").ToString());
 					this.ticksUser = Convert.ToInt64(IKey.GetValue("TicksUser", "0").ToString());
+					IKey.Close();
 
 					IKey = localMachine.OpenSubKey("Software\\RenlaTra\\Add-Ons\\" + this.registryEntryName);
 
 					if (IKey != null)
+					{
 						this.ticksLicense = Convert.ToInt64(IKey.GetValue("TicksLicense", "0").ToString());
+						IKey.Close();
+					}
 					else
 						this.ticksLicense = 0;
 				}
@@ -109,11 +113,15 @@ namespace RenlaTra.AddOns.Common
 					IKey.SetValue("TicksConfig", ticksConfig.ToString());
 					
 					IKey.SetValue("TicksUser", ticksUser.ToString());
+					IKey.Close();
 					
 					IKey = localMachine.OpenSubKey("Software\\RenlaTra\\Add-Ons\\" + this.registryEntryName, true);
 
 					if (IKey != null)
+					{
 						IKey.SetValue("TicksLicense", ticksLicense.ToString());
+						IKey.Close();
+					}
 
 				}
 			}

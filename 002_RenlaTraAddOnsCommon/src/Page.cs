@@ -56,7 +56,8 @@ namespace RenlaTra.AddOns.Common
 							break;
 
 						case "user":
-							if (Request.Params["userid"] != null)
+							// Only the signed-in user's own file is served.
+							if (Request.Params["userid"] != null && new Guid(Request.Params["userid"]) == CrmHelper.WhoAmI(CrmHelper.InitCrmService()).UserId)
 							{
 								string dataFolder = Path.GetFullPath(Utils.GetInstalledFolder + "Data\\");
 								string userFile = Path.GetFullPath(dataFolder + Request.Params["userid"] + ".dat");

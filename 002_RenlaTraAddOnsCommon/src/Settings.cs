@@ -59,11 +59,15 @@ namespace RenlaTra.AddOns.Common
 			XmlDocument result = new XmlDocument();
 			XmlDocument globalSettings = this.GetGlobalSettings();
 
-			XmlNode settings = globalSettings.SelectSingleNode(string.Format("Settings/Setting[@addonid='{0}']", this.addonid));
-			if (settings != null)
-				result.LoadXml(settings.InnerXml);
-			else
-				result.LoadXml("<Config />");
+			// The cached document is shared by the requests: Save changes it under the same lock.
+			lock (globalSettings)
+			{
+				XmlNode settings = globalSettings.SelectSingleNode(string.Format("Settings/Setting[@addonid='{0}']", this.addonid));
+				if (settings != null)
+					result.LoadXml(settings.InnerXml);
+				else
+					result.LoadXml("<Config />");
+			}
 			
 			return result;
 		}
@@ -71,22 +75,25 @@ namespace RenlaTra.AddOns.Common
 		public void Save(string settings)
 		{   
 			XmlDocument globalSettings = this.GetGlobalSettings();
-			XmlNode addonSettings = globalSettings.SelectSingleNode(string.Format("Settings/Setting[@addonid='{0}']", this.addonid));
-
-			if (addonSettings == null)
+			lock (globalSettings)
 			{
-				addonSettings = globalSettings.DocumentElement.AppendChild(globalSettings.CreateElement("Setting"));
-				addonSettings.Attributes.SetNamedItem(globalSettings.CreateAttribute("addonid")).Value = this.addonid;
-			}
-			
-			if (addonSettings.FirstChild != null)
-				addonSettings.RemoveChild(addonSettings.FirstChild);
+				XmlNode addonSettings = globalSettings.SelectSingleNode(string.Format("Settings/Setting[@addonid='{0}']", this.addonid));
 
-			XmlDocumentFragment settingsContainer = globalSettings.CreateDocumentFragment();
-			settingsContainer.InnerXml = settings;
-			addonSettings.AppendChild(settingsContainer);
-			
-			this.EncryptFile(globalSettings);
+				if (addonSettings == null)
+				{
+					addonSettings = globalSettings.DocumentElement.AppendChild(globalSettings.CreateElement("Setting"));
+					addonSettings.Attributes.SetNamedItem(globalSettings.CreateAttribute("addonid")).Value = this.addonid;
+				}
+				
+				if (addonSettings.FirstChild != null)
+					addonSettings.RemoveChild(addonSettings.FirstChild);
+
+				XmlDocumentFragment settingsContainer = globalSettings.CreateDocumentFragment();
+				settingsContainer.InnerXml = settings;
+				addonSettings.AppendChild(settingsContainer);
+				
+				this.EncryptFile(globalSettings);
+			}
 		}
 
 		#endregion
@@ -116,9 +123,9 @@ namespace RenlaTra.AddOns.Common
 			}
 			catch(Exception er) 
 			{
+				// The file is left as it is: empty settings written over it would lose all of them.
 				Logger.LogErrorMessage(string.Format("Failed to load decrypted data. Reason: {0}", er.Message), logsource);
-				globalSettings.LoadXml("<Settings />");
-				this.EncryptFile(globalSettings);
+				throw;
 			}
 
 			try
@@ -158,9 +165,10 @@ namespace RenlaTra.AddOns.Common
 			if (File.Exists(this.filename))
 			{
 				StreamReader reader = new StreamReader(this.filename);
-			
-				byte[] sourcebytes = Convert.FromBase64String(reader.ReadToEnd());
+				string content = reader.ReadToEnd();
 				reader.Close();
+			
+				byte[] sourcebytes = Convert.FromBase64String(content);
 
 				MemoryStream memoryStream = new MemoryStream();
 				CryptoStream cryStream;

@@ -65,8 +65,8 @@ namespace RenlaTra.AddOns.Common
 			get 
 			{
 				RegistryKey localMachine = Registry.LocalMachine ;
-				RegistryKey IKey = localMachine.OpenSubKey("Software\\RenlaTra\\Add-Ons");
-				return IKey.GetValue("InstallPath").ToString();
+				using (RegistryKey IKey = localMachine.OpenSubKey("Software\\RenlaTra\\Add-Ons"))
+					return IKey.GetValue("InstallPath").ToString();
 			}
 		}
 		#endregion

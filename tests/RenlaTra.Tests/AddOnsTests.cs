@@ -67,24 +67,38 @@ namespace RenlaTra.Tests
             }
         }
 
-        [Fact]
-        public void SettingsExampleSavesConfigThatPageServesWithItsTicks()
+        static string RunSettingsExample(string addOn, string settings)
         {
             var start = new ProcessStartInfo("mono", Path.Combine(Site.Run, "..", "examples", "SettingsExample", "bin", "Debug", "net48", "SettingsExample.exe") +
-                " RenlaTra.AddOns.Test \"<Config><Color>blue</Color></Config>\"") { UseShellExecute = false, RedirectStandardOutput = true };
+                " " + addOn + " \"" + settings + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Site.Run, "registry");
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             using (Process example = Process.Start(start))
             {
-                Assert.Equal("<Config><Color>blue</Color></Config>", example.StandardOutput.ReadToEnd().Trim());
+                string output = example.StandardOutput.ReadToEnd().Trim();
                 example.WaitForExit();
+                return output;
             }
+        }
+
+        [Fact]
+        public void SettingsExampleSavesConfigThatPageServesWithItsTicks()
+        {
+            Assert.Equal("<Config><Color>blue</Color></Config>", RunSettingsExample("RenlaTra.AddOns.Test", "<Config><Color>blue</Color></Config>"));
             var response = Site.Get("/RenlaTra/Common/Page.aspx?sync=config");
             string ticks = response.Headers.GetValues("Ticks").Single();
             Assert.Equal(File.ReadAllText(Path.Combine(Site.AddOns, "Data", "Config.dat")), response.Content.ReadAsStringAsync().Result);
             var again = Site.Get("/RenlaTra/Common/Page.aspx?sync=config&ticks=" + ticks);
             Assert.False(again.Headers.Contains("Ticks"));
             Assert.Equal("", again.Content.ReadAsStringAsync().Result);
+
+            // A settings file that can't be read, here one cut off while it was written, is left as it is.
+            string config = Path.Combine(Site.AddOns, "Data", "Config.dat");
+            string partial = File.ReadAllText(config).Substring(0, 12);
+            File.WriteAllText(config, partial);
+            Assert.Equal("", RunSettingsExample("RenlaTra.AddOns.Other", "<Config />"));
+            Assert.Equal(partial, File.ReadAllText(config));
+            File.Delete(config);
         }
 
         [Fact]
@@ -97,6 +111,9 @@ namespace RenlaTra.Tests
             Assert.True(user.Headers.Contains("Ticks"));
             Assert.Equal("user settings", user.Content.ReadAsStringAsync().Result);
             Assert.Equal("", Site.GetText("/RenlaTra/Common/Page.aspx?sync=user&userid=../outside"));
+            // Another user's file is not served to the signed-in user.
+            File.WriteAllText(Path.Combine(Site.AddOns, "Data", Site.ReadOnlyUser + ".dat"), "another user's settings");
+            Assert.Equal("", Site.GetText("/RenlaTra/Common/Page.aspx?sync=user&userid=" + Site.ReadOnlyUser));
             // No licence file: the licence command serves nothing.
             Assert.Equal("", Site.GetText("/RenlaTra/Common/Page.aspx?sync=lic&assemblyname=RenlaTra.AddOns.ClickOnce&userid={" + Site.Author + "}&orgid={0b6a3f40-8a55-4d2e-9c1e-5f2a7d3b9e10}"));
         }
