@@ -52,8 +52,8 @@ namespace RenlaTra.ReportBuilder.Design
                             foreach (object o2 in typeAttributes)
                                 if (o2 is DesignTemplate)
                                 {
-                                    //template design filter by report type
-                                    if ((reportType <= 0) || (reportType == ((DesignTemplate)o2).ReportType))
+                                    //template design filter by report type (a template's 0 is every report type)
+                                    if ((reportType <= 0) || (((DesignTemplate)o2).ReportType <= 0) || (reportType == ((DesignTemplate)o2).ReportType))
                                     {
                                         //create the template
                                         Template template = new Template();

@@ -1,9 +1,18 @@
+using System.IO;
+using System.Web;
 using System.Xml;
 using RenlaTra.ReportBuilder.Design;
 using Xunit;
 
+[assembly: DesignTemplate("Test templates")]
+
 namespace RenlaTra.Tests
 {
+    [DesignTemplate("Any report type")]
+    public class AnyReportTypeTemplate
+    {
+    }
+
     public class DesignTests
     {
         const string Ns = "http://schemas.microsoft.com/sqlserver/reporting/2003/10/reportdefinition";
@@ -32,6 +41,16 @@ namespace RenlaTra.Tests
             Assert.Equal("", boxes[2].SelectSingleNode("r:Value", ns).InnerText);
             // 8.25in is not Letter, so the boxes take the narrower width.
             Assert.Equal("5.5in", boxes[2].SelectSingleNode("r:Left", ns).InnerText);
+        }
+
+        [Fact]
+        public void TemplateWithoutReportTypeIsListedForEveryReportType()
+        {
+            System.AppDomain.CurrentDomain.SetData(".appPath", System.AppDomain.CurrentDomain.BaseDirectory);
+            System.AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
+            Assert.Contains(new Templates().GetAll(1), t => t.TypeRef == typeof(AnyReportTypeTemplate));
+            Assert.DoesNotContain(new Templates().GetAll(2), t => t.TypeRef == typeof(StandardReportTemplate));
         }
 
         [Fact]
