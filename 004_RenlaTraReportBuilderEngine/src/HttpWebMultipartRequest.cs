@@ -105,9 +105,8 @@ namespace RenlaTra.ReportBuilder.Engine
 
             request.ContentLength = body.Length;
 
-            Stream stream = request.GetRequestStream();
-            body.WriteTo(stream);
-            stream.Close();
+            using (Stream stream = request.GetRequestStream())
+                body.WriteTo(stream);
 
 
             // Send the request, read the response.

@@ -93,7 +93,7 @@ namespace RenlaTra.ReportBuilder.Engine
                     if (sortField.Length == 0)
                     {
                         sortField = xmlOrderNode.Attributes.GetNamedItem("attribute").Value;
-                        if (xmlOrderNode.Attributes.GetNamedItem("descending").Value.Equals("true"))
+                        if (((XmlElement)xmlOrderNode).GetAttribute("descending").Equals("true"))
                         {
                             sortDirection = "Descending";
                         }
@@ -104,7 +104,7 @@ namespace RenlaTra.ReportBuilder.Engine
             xmlOrderNodes = xmlFetchDoc.DocumentElement.SelectNodes(".//link-entity");
             foreach (XmlNode xmlLinkEntityNode in xmlOrderNodes)
             {
-                xmlLinkEntityNode.Attributes.GetNamedItem("alias").Value = xmlLinkEntityNode.Attributes.GetNamedItem("name").Value;
+                ((XmlElement)xmlLinkEntityNode).SetAttribute("alias", xmlLinkEntityNode.Attributes.GetNamedItem("name").Value);
             }
             fetchXml = xmlFetchDoc.OuterXml;
 
@@ -177,7 +177,7 @@ namespace RenlaTra.ReportBuilder.Engine
 
                 foreach (string listSortField in listSortFields)
                 {
-                    sqlOrderBy += "'" + listSortField + "'" + ",";
+                    sqlOrderBy += "[" + listSortField.Replace("]", "]]") + "]" + ",";
                 }
                 sqlOrderBy = sqlOrderBy.Remove(sqlOrderBy.Length - 1);
             }
@@ -675,13 +675,18 @@ namespace RenlaTra.ReportBuilder.Engine
                         tw.WriteElementString("ZIndex", "5");
                         tw.WriteElementString("CanGrow", XmlConvert.ToString(true));
                         string fieldExp = string.Format("Iif(IsNothing({0}), Parameters!CRM_NullValue.Value, {0})", reportCol.Expression);
-                        string fieldExpNC;
+                        // The format as an argument of format(): an expression without its "=", or a quoted text.
+                        string fieldExpNC = string.Empty;
                         if (reportCol.Format.Length > 0)
                         {
                             fieldExpNC = reportCol.Format;
                             if (fieldExpNC.StartsWith("="))
                             {
                                 fieldExpNC = fieldExpNC.Substring(1);
+                            }
+                            else
+                            {
+                                fieldExpNC = "\"" + fieldExpNC.Replace("\"", "'") + "\"";
                             }
                             tw.WriteElementString("Value", string.Format("=\"{0}: \" & format({1}, {2})", reportCol.DisplayName, fieldExp, fieldExpNC));
                         }
@@ -741,6 +746,10 @@ namespace RenlaTra.ReportBuilder.Engine
                         tw.WriteEndElement();
                         tw.WriteEndElement();
                         tw.WriteEndElement();
+                        // Close the group header's row, rows and header
+                        tw.WriteEndElement();
+                        tw.WriteEndElement();
+                        tw.WriteEndElement();
 
                         // Define footer for grouping
                         if (showFooter)
@@ -792,7 +801,7 @@ namespace RenlaTra.ReportBuilder.Engine
                         tw.WriteStartElement("GroupExpressions");
                         if (reportCol.Format.Length > 0)
                         {
-                            tw.WriteElementString("GroupExpression", string.Format("=format({0}, \"{1}\")", reportCol.Expression, reportCol.Format.Replace("\"", "'")));
+                            tw.WriteElementString("GroupExpression", string.Format("=format({0}, {1})", reportCol.Expression, fieldExpNC));
                         }
                         else
                         {

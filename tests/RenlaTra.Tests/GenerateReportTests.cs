@@ -30,11 +30,11 @@ namespace RenlaTra.Tests
             "<CategoryValues><field>industrycode</field></CategoryValues><AxisXTitle>Industry</AxisXTitle><AxisYTitle>Revenue</AxisYTitle></series></chart>";
 
         /// <summary>The ReportParams field as the wizard stage posts it.</summary>
-        static string ReportParams(string reportType, string template, string dataLayout, string direction = "ltr", bool withFetch = true)
+        static string ReportParams(string reportType, string template, string dataLayout, string direction = "ltr", bool withFetch = true, string fetch = Fetch)
         {
             return "<ReportParams direction=\"" + direction + "\"><step>" + reportType + "</step><step>RenlaTra.ReportBuilder.Design." + template + "</step>" +
                 "<step>" + SecurityElement.Escape(Title) + "</step><step>" + SecurityElement.Escape(Footer) + "</step><step>" + SecurityElement.Escape(dataLayout) + "</step>" +
-                "<grid>" + (withFetch ? "<FetchXml>" + SecurityElement.Escape(Fetch) + "</FetchXml>" : "") + "<LayoutXml>" + SecurityElement.Escape(Layout) + "</LayoutXml><SortExpression /></grid></ReportParams>";
+                "<grid>" + (withFetch ? "<FetchXml>" + SecurityElement.Escape(fetch) + "</FetchXml>" : "") + "<LayoutXml>" + SecurityElement.Escape(Layout) + "</LayoutXml><SortExpression /></grid></ReportParams>";
         }
 
         static string Generate(string reportParams, string download = "0", string save = "0", string name = "", string id = "")
@@ -60,6 +60,8 @@ namespace RenlaTra.Tests
             string sql = doc.SelectSingleNode("//r:DataSet[@Name='GridData']/r:Query/r:CommandText", ns).InnerText;
             Assert.StartsWith("=\"select account.name, account.industrycode, account.industrycodename, account.revenue", sql);
             Assert.Contains(" where account.accountid in (select accountid from (\" & Parameters!CRM_Filteredaccount.Value & \") as t)", sql);
+            // The grouped column sorts the rows by its column name.
+            Assert.EndsWith(" order by [industrycodename]\"", sql);
             Assert.Equal("Accounts by industry", doc.SelectSingleNode("//r:PageHeader//r:Textbox[@Name='txtReportTitle']/r:Value", ns).InnerText);
             Assert.Equal(2, doc.SelectNodes("//r:Table/r:TableColumns/r:TableColumn", ns).Count);
             Assert.NotNull(doc.SelectSingleNode("//r:Table/r:TableGroups/r:TableGroup", ns));
@@ -128,6 +130,21 @@ namespace RenlaTra.Tests
             string dated = "<grid><row dataSetFields=\"name,createdon\">" + Cell("name", "Account Name", 192) + Cell("createdon", "Created", 96, format: "4") + "</row></grid>";
             ns = Rdl(ReportParams("1", "StandardReportTemplate", dated), out doc);
             Assert.Contains("<Format>dddd</Format>", doc.SelectSingleNode("//r:Table/r:Details", ns).InnerXml);
+
+            // A grouped column's format is a quoted text, or the expression that the format names.
+            string grouped = "<grid><row dataSetFields=\"name,createdon,revenue\">" + Cell("createdon", "Created", 96, grouping: "1", format: "4") +
+                Cell("revenue", "Revenue", 96, grouping: "1") + Cell("name", "Account Name", 192) + "</row></grid>";
+            ns = Rdl(ReportParams("1", "StandardReportTemplate", grouped), out doc);
+            XmlNodeList groups = doc.SelectNodes("//r:TableGroup/r:Grouping/r:GroupExpressions/r:GroupExpression", ns);
+            Assert.Equal("=format(Fields!createdon.Value, \"dddd\")", groups[0].InnerText);
+            Assert.Equal("=format(Fields!revenue.Value, First(Fields!CurrencyFormat_2_Precision.Value, \"DSNumandCurrency\"))", groups[1].InnerText);
+            Assert.EndsWith(", Fields!createdon.Value), \"dddd\")", doc.SelectSingleNode("//r:TableGroup/r:Header//r:Value", ns).InnerText);
+
+            // An order without its direction and a link-entity without an alias.
+            string fetch = "<fetch><entity name=\"account\"><attribute name=\"name\" /><attribute name=\"revenue\" /><order attribute=\"name\" />" +
+                "<link-entity name=\"contact\" from=\"contactid\" to=\"primarycontactid\"><attribute name=\"fullname\" /></link-entity></entity></fetch>";
+            ns = Rdl(ReportParams("1", "StandardReportTemplate", wide, fetch: fetch), out doc);
+            Assert.Contains(" inner join Filteredcontact as contact ", doc.SelectSingleNode("//r:DataSet[@Name='GridData']/r:Query/r:CommandText", ns).InnerText);
         }
     }
 }
