@@ -16,9 +16,13 @@ namespace RenlaTra.ReportBuilder.Library
         {
             RegistryKey rm = Registry.LocalMachine;
             // Returns null when the CRM key is missing, and every property below then throws
-            // NullReferenceException.
-            return rm.OpenSubKey(@"Software\Microsoft\MSCRM");
+            // NullReferenceException. The key is opened once and kept for every later read.
+            if (mscrmEntry == null)
+                mscrmEntry = rm.OpenSubKey(@"Software\Microsoft\MSCRM");
+            return mscrmEntry;
         }
+
+        private static RegistryKey mscrmEntry;
 
         private static RegistryKey GetRenlaTraEntry()
         {

@@ -86,10 +86,12 @@ namespace RenlaTra.ReportBuilder.Library
                 {
                     EventLog.CreateEventSource(source, "RenlaTra");
                 }
-                EventLog evtLog = new EventLog();
-                evtLog.Source = source;
-                evtLog.Log = "RenlaTra";
-                evtLog.WriteEntry(message, msgType);
+                using (EventLog evtLog = new EventLog())
+                {
+                    evtLog.Source = source;
+                    evtLog.Log = "RenlaTra";
+                    evtLog.WriteEntry(message, msgType);
+                }
             }
             catch
             {

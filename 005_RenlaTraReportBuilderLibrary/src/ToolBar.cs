@@ -12,11 +12,11 @@ using System.Security.Permissions;
 namespace RenlaTra.ReportBuilder.Library
 {
     /// <summary>
-    /// ParseChildren maps the markup's inner elements onto the ToolBarButtons default property.
+    /// ParseChildren maps the markup's inner elements onto the Items default property.
     /// </summary>
     [ToolboxData("<{0}:ToolBar ID=\"ToolBar\" runat=\"server\"> </{0}:ToolBar>")]
-    [DefaultProperty("ToolBarButtons")] 
-    [ParseChildren(true, "ToolBarButtons")]
+    [DefaultProperty("Items")] 
+    [ParseChildren(true, "Items")]
     public class ToolBar : WebControl
     {
         List<ToolBarButton> lstButtons;
@@ -33,7 +33,7 @@ namespace RenlaTra.ReportBuilder.Library
 
         //properties
         #region Properties
-        [Editor(typeof(ToolBarButton), typeof(System.Drawing.Design.UITypeEditor))]
+        [Editor("System.ComponentModel.Design.CollectionEditor, System.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a", typeof(System.Drawing.Design.UITypeEditor))]
         [PersistenceMode(PersistenceMode.InnerDefaultProperty)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         [Category("Behavior"),

@@ -23,7 +23,7 @@ namespace RenlaTra.ReportBuilder.Library
         private string action;
         /// <summary>
         /// Defaults to false, so only the parameterless constructor or the IsSeperator setter makes
-        /// a button a divider.
+        /// a button a divider; setting an id, image or action makes it a button again.
         /// </summary>
         private bool isSeperator;
         /// <summary>
@@ -32,8 +32,9 @@ namespace RenlaTra.ReportBuilder.Library
         public ToolBarButton()
         {
             // A button built without details is a divider. The other constructors leave this
-            // false, so any button given an id, image or action is never a divider unless
-            // IsSeperator is later set.
+            // false, and the ID, ImageUrl and Action setters clear it (as when the markup parser
+            // builds a button), so any button given an id, image or action is never a divider
+            // unless IsSeperator is later set.
             isSeperator = true;
         }
         /// <summary>
@@ -86,6 +87,7 @@ namespace RenlaTra.ReportBuilder.Library
             set
             {
                 this.id = value;
+                this.isSeperator = false;
             }
         }
         /// <summary>
@@ -146,6 +148,7 @@ namespace RenlaTra.ReportBuilder.Library
             set
             {
                 this.imageUrl = value;
+                this.isSeperator = false;
             }
         }
         /// <summary>
@@ -168,6 +171,7 @@ namespace RenlaTra.ReportBuilder.Library
             set
             {
                 this.action = value;
+                this.isSeperator = false;
             }
         }
         /// <summary>

@@ -45,11 +45,11 @@ namespace RenlaTra.ReportBuilder.Library
                     return (XmlDocument)cache;
             }
 
-            // Returns null for an unknown resource name, and the load below then fails.
-            Stream xmlStream = assembly.GetManifestResourceStream(resourceName);
-
             XmlDocument doc = new XmlDocument();
-            doc.Load(new XmlTextReader(xmlStream));
+            // Returns null for an unknown resource name, and the load below then fails.
+            using (Stream xmlStream = assembly.GetManifestResourceStream(resourceName))
+            using (XmlTextReader xmlReader = new XmlTextReader(xmlStream))
+                doc.Load(xmlReader);
 
             if (useCache)
                 HttpContext.Current.Cache.Insert(cacheName, doc);

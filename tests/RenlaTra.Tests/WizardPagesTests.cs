@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Text.RegularExpressions;
+using System.Web.UI;
+using RenlaTra.ReportBuilder.Library;
 using Xunit;
 
 namespace RenlaTra.Tests
@@ -90,6 +93,20 @@ namespace RenlaTra.Tests
             Assert.Contains("id=\"chartType\"", chart);
             Assert.Contains("id=\"categoryField\"", chart);
             Assert.Contains("function GetStepValue()", chart);
+        }
+
+        [Fact]
+        public void ToolBarButtonGivenItsDetailsAfterConstructionIsAButton()
+        {
+            // As the markup parser builds a button; a button left without details stays a separator.
+            var bar = new ToolBar();
+            bar.Items.Add(new ToolBarButton { ID = "btnNew", Text = "New", Action = "AddColumn();" });
+            bar.Items.Add(new ToolBarButton());
+            var html = new StringWriter();
+            bar.RenderControl(new HtmlTextWriter(html));
+            Assert.Contains("id=\"btnNew\"", html.ToString());
+            Assert.Contains("action=\"AddColumn();\"", html.ToString());
+            Assert.Single(Regex.Matches(html.ToString(), "mnu_hSpacer.gif"));
         }
     }
 }
