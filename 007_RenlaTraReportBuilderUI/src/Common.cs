@@ -8,8 +8,8 @@ namespace RenlaTra.ReportBuilder.UI
         public static string GetStylesContent()
         {
             Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.styles.txt");
-            StreamReader sr = new StreamReader(stream);
-            return sr.ReadToEnd();
+            using (StreamReader sr = new StreamReader(stream))
+                return sr.ReadToEnd();
         }
     }
 }

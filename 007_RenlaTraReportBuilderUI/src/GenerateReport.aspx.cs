@@ -21,7 +21,8 @@ namespace RenlaTra.ReportBuilder.UI
 
                 System.IO.Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.GenerateReport.xsl");
                 XslCompiledTransform xslt = new XslCompiledTransform();
-                xslt.Load(new XmlTextReader(manifestResourceStream));
+                using (XmlTextReader xslReader = new XmlTextReader(manifestResourceStream))
+                    xslt.Load(xslReader);
 
                 XsltArgumentList xsltParams = new XsltArgumentList();
 
@@ -30,8 +31,8 @@ namespace RenlaTra.ReportBuilder.UI
 
                 //Add javascript code
                 System.IO.Stream manifestScript = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.GenerateReport.js");
-                System.IO.StreamReader srScript = new System.IO.StreamReader(manifestScript);
-                xsltParams.AddParam("script", "", srScript.ReadToEnd());
+                using (System.IO.StreamReader srScript = new System.IO.StreamReader(manifestScript))
+                    xsltParams.AddParam("script", "", srScript.ReadToEnd());
 
                 //Add toolbar buttons
                 ToolBar tb = new ToolBar();

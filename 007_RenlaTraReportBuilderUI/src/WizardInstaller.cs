@@ -152,7 +152,7 @@ namespace RenlaTra.ReportBuilder.UI
 					procInfo.Arguments = string.Format(@"-s W3SVC/{0}/Root/{1} -norestart", webSiteName, vroot);
 					procInfo.CreateNoWindow = true;					
 					procInfo.UseShellExecute = false;
-					System.Diagnostics.Process.Start(procInfo);
+					System.Diagnostics.Process.Start(procInfo).Dispose();
 
 					#region isv.config.xml part
 					string isv_file = webSitePath + @"\_Resources\isv.config.xml"; 
@@ -229,6 +229,7 @@ namespace RenlaTra.ReportBuilder.UI
 				RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\MSCRM", false);
 				string webSite = rk.GetValue("WebSite").ToString();
 				string webSitePath = rk.GetValue("WebSitePath").ToString();
+				rk.Close();
 				string webSiteName = webSite.Substring(webSite.IndexOf(@"W3SVC")+6);
 				string vroot = "c360ReportWizard";
 				DirectoryEntry root = new DirectoryEntry(string.Format("IIS://{0}/W3SVC/{1}/Root", Environment.MachineName, webSiteName));

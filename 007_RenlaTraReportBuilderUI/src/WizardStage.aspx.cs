@@ -66,8 +66,8 @@ namespace RenlaTra.ReportBuilder.UI
 
                 //Add javascript code
                 System.IO.Stream manifestScript = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStage.js");
-                System.IO.StreamReader srScript = new System.IO.StreamReader(manifestScript);
-                xsltParams.AddParam("param1", "", srScript.ReadToEnd());
+                using (System.IO.StreamReader srScript = new System.IO.StreamReader(manifestScript))
+                    xsltParams.AddParam("param1", "", srScript.ReadToEnd());
 
                 xsltParams.AddParam("param2", "", Page.ClientScript.GetWebResourceUrl(this.GetType(), "RenlaTra.ReportBuilder.UI.wizard.res.loading.gif"));
 
@@ -97,7 +97,8 @@ namespace RenlaTra.ReportBuilder.UI
             }
 
             XslCompiledTransform xslt = new XslCompiledTransform();
-            xslt.Load(new XmlTextReader(manifestResourceStream));
+            using (XmlTextReader xslReader = new XmlTextReader(manifestResourceStream))
+                xslt.Load(xslReader);
             xslt.Transform(xsltSource.CreateNavigator(), xsltParams, Response.OutputStream);
         }
     }

@@ -28,12 +28,13 @@ namespace RenlaTra.ReportBuilder.UI
     
 				Stream xslStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStep4_1.xsl");
 				XslCompiledTransform xsltRenderer = new XslCompiledTransform();
-				xsltRenderer.Load(new XmlTextReader(xslStream));
+				using (XmlTextReader xslReader = new XmlTextReader(xslStream))
+					xsltRenderer.Load(xslReader);
 				XsltArgumentList param = new XsltArgumentList();
 				param.AddParam("styles","", Common.GetStylesContent());
 				Stream iconsStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStep4_1.js"); 
-				StreamReader iconsStreamReader = new StreamReader(iconsStream);
-				param.AddParam("script", "", iconsStreamReader.ReadToEnd());
+				using (StreamReader iconsStreamReader = new StreamReader(iconsStream))
+					param.AddParam("script", "", iconsStreamReader.ReadToEnd());
 				param.AddParam("caption1", "", Captions.GetCaption("wzStep4Title"));
 
 				param.AddParam("param1", "", Captions.GetCaption("wzStep4_1FieldNameColumn"));

@@ -26,14 +26,15 @@ namespace RenlaTra.ReportBuilder.UI
     
 				Stream xslStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStep4_2.xsl");
 				XslCompiledTransform xsltRenderer = new XslCompiledTransform();
-				xsltRenderer.Load(new XmlTextReader(xslStream));
+				using (XmlTextReader xslReader = new XmlTextReader(xslStream))
+					xsltRenderer.Load(xslReader);
 				XsltArgumentList param = new XsltArgumentList();
 				param.AddParam("styles","", Common.GetStylesContent());
 				// The page script is read as text and passed as the script parameter, and the
 				// stylesheet decides where it lands.
 				Stream iconsStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStep4_2.js"); 
-				StreamReader iconsStreamReader = new StreamReader(iconsStream);
-				param.AddParam("script", "", iconsStreamReader.ReadToEnd());
+				using (StreamReader iconsStreamReader = new StreamReader(iconsStream))
+					param.AddParam("script", "", iconsStreamReader.ReadToEnd());
 				param.AddParam("caption1", "", Captions.GetCaption("wzStep4Title"));
 
 				// param1 to param8 reuse the step 4_1 column captions, and only the first three

@@ -21,7 +21,8 @@ namespace RenlaTra.ReportBuilder.UI
 
                 System.IO.Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStep3.xsl");
                 XslCompiledTransform xslt = new XslCompiledTransform();
-                xslt.Load(new XmlTextReader(manifestResourceStream));
+                using (XmlTextReader xslReader = new XmlTextReader(manifestResourceStream))
+                    xslt.Load(xslReader);
 
                 XsltArgumentList xsltParams = new XsltArgumentList();
 
