@@ -23,15 +23,15 @@ mkdir -p "$site/bin" "$site/App_Data" "$site/ReportBuilder/bin" "$site/ReportSer
 cp "$(out stubs/CrmServer)"/*.dll "$site/bin/"
 cp stubs/CrmServer/web.config "$site/"
 cp stubs/CrmServer/App_Data/crm.xml "$site/App_Data/"
-cp "$(out 007_RenlaTraReportBuilderUI)"/*.dll "$site/ReportBuilder/bin/"
-cp 007_RenlaTraReportBuilderUI/web.config 007_RenlaTraReportBuilderUI/c360Icon.gif "$site/ReportBuilder/"
-cp "$(out 002_RenlaTraAddOnsCommon)"/*.dll "$site/RenlaTra/Common/bin/"
-cp 002_RenlaTraAddOnsCommon/web.config "$site/RenlaTra/Common/"
+cp "$(out RenlaTra.ReportBuilder.UI)"/*.dll "$site/ReportBuilder/bin/"
+cp RenlaTra.ReportBuilder.UI/web.config RenlaTra.ReportBuilder.UI/c360Icon.gif "$site/ReportBuilder/"
+cp "$(out RenlaTra.AddOns.Common)"/*.dll "$site/RenlaTra/Common/bin/"
+cp RenlaTra.AddOns.Common/web.config "$site/RenlaTra/Common/"
 if [ -d stubs/ReportServer ]; then
   cp "$(out stubs/ReportServer)"/*.dll "$site/ReportServer/bin/"
   cp stubs/ReportServer/web.config "$site/ReportServer/"
 fi
-[ -d 001_RenlaTraAddOnsClickOnce/_images ] && cp 001_RenlaTraAddOnsClickOnce/_images/* "$site/RenlaTra/ClickOnce/_images/"
+[ -d RenlaTra.AddOns.ClickOnce/_images ] && cp RenlaTra.AddOns.ClickOnce/_images/* "$site/RenlaTra/ClickOnce/_images/"
 
 # The settings: Mono keeps HKEY_LOCAL_MACHINE as folders of values.xml under MONO_REGISTRY_PATH.
 reg=$run/registry
