@@ -84,12 +84,12 @@ namespace RenlaTra.AddOns.ClickOnce
                         content = content.Insert(mc[i].Index, "<span tabindex=0 class=menu title=\"Save and New\" onclick=\"var t = crmForm.SubmitCrmForm(2, true, false, true); if (t == undefined) {crmFormSubmit.crmFormCustom.value = 1; window.close();} else { if (t) crmFormSubmit.crmFormCustom.value = 1; } \"><img src=\"/RenlaTra/ClickOnce/_images/SaveAndNew.gif\" class=mnuBtn></span>");
                         r = new Regex("<form[^<>]*>");
                         mc = r.Matches(content);
-                        foreach (Match m1 in mc)
+                        foreach (Match formMatch in mc)
                         {
-                            if (m1.Value.IndexOf("\"crmFormSubmit\"") > 0)
+                            if (formMatch.Value.IndexOf("\"crmFormSubmit\"") > 0)
                             {
 
-                                i = m1.Index + m1.Length;
+                                i = formMatch.Index + formMatch.Length;
                                 // The hidden flag goes right after the opening form tag so it is
                                 // posted with crmFormSubmit. It starts at 0 and is set to 1 only
                                 // by the Save and New button.
@@ -113,13 +113,13 @@ namespace RenlaTra.AddOns.ClickOnce
                 {
                     if (mc[i].Value.ToLower().IndexOf("mnuhelp") > 0)
                     {
-                        StringBuilder strb = new StringBuilder();
-                        strb.Append("<span tabIndex=0 class=menu menu=mnuRenlaTra>RenlaTra");
-                        strb.Append("<table id=mnuRenlaTra class=mnuList cellspacing=0 cellpadding=3><col class=mnuLeft><col class=mnuItm>");
-                        strb.Append("<tr action=\"window.open('http://www.RenlaTra.example')\"><td>&nbsp;</td><td noWrap>Homepage</td></tr>");
-                        strb.Append("<tr action=\"window.open('http://www.RenlaTra.example/Forms/Products.aspx')\"><td>&nbsp;</td><td noWrap>Products</td></tr>");
-                        strb.Append("</table></span>");
-                        content = content.Insert(mc[i].Index, strb.ToString());
+                        StringBuilder menu = new StringBuilder();
+                        menu.Append("<span tabIndex=0 class=menu menu=mnuRenlaTra>RenlaTra");
+                        menu.Append("<table id=mnuRenlaTra class=mnuList cellspacing=0 cellpadding=3><col class=mnuLeft><col class=mnuItm>");
+                        menu.Append("<tr action=\"window.open('http://www.RenlaTra.example')\"><td>&nbsp;</td><td noWrap>Homepage</td></tr>");
+                        menu.Append("<tr action=\"window.open('http://www.RenlaTra.example/Forms/Products.aspx')\"><td>&nbsp;</td><td noWrap>Products</td></tr>");
+                        menu.Append("</table></span>");
+                        content = content.Insert(mc[i].Index, menu.ToString());
                         // The vendor menu is inserted once, before the first help menu span.
                         return;
                     }

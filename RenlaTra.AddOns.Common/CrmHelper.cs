@@ -25,24 +25,24 @@ namespace RenlaTra.AddOns.Common
 		/// <returns></returns>
 		public static string GetCRMUrl()
 		{
-			string urLpath = string.Empty;
+			string urlPath = string.Empty;
 			var outlook = new OutlookClient();
 			if (!outlook.IsLaptopEdition)
 			{
 				RegistryKey key = Registry.LocalMachine;
 				RegistryKey mscrm = key.OpenSubKey("Software\\Microsoft\\MSCRM");
-				urLpath = mscrm.GetValue("ServerUrl").ToString();
+				urlPath = mscrm.GetValue("ServerUrl").ToString();
 			}
 			else if (outlook.IsOnline)
 			{
-				urLpath = outlook.ServerUrl;
+				urlPath = outlook.ServerUrl;
 			}
 			else
 			{
-				urLpath = HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Authority);
+				urlPath = HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Authority);
 			}
 
-			return urLpath.ToLower().Replace("mscrmservices", "");
+			return urlPath.ToLower().Replace("mscrmservices", "");
 		}
 
 		/// <summary>
@@ -83,10 +83,10 @@ namespace RenlaTra.AddOns.Common
 		/// <returns></returns>
 		public static MetadataService InitCrmMetaService(string crmUrlPath)
 		{
-			var crmService = new MetadataService();
-			crmService.Url = string.Format("{0}/mscrmservices/2006/metadataservice.asmx", crmUrlPath);
-			crmService.Credentials = CredentialCache.DefaultCredentials;
-			return crmService;
+			var metadataService = new MetadataService();
+			metadataService.Url = string.Format("{0}/mscrmservices/2006/metadataservice.asmx", crmUrlPath);
+			metadataService.Credentials = CredentialCache.DefaultCredentials;
+			return metadataService;
 		}
 
 		/// <summary>

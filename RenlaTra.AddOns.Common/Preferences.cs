@@ -65,8 +65,8 @@ namespace RenlaTra.AddOns.Common
 
 			if (addonsKey != null)
 			{
-					string[] Keys = addonsKey.GetSubKeyNames();
-					foreach (string key in Keys)
+					string[] subKeyNames = addonsKey.GetSubKeyNames();
+					foreach (string key in subKeyNames)
 					{
 						RegistryKey addonKey = addonsKey.OpenSubKey(key);
 						if (addonKey.GetValue("Preferences", "0").ToString().CompareTo("1") == 0)

@@ -28,9 +28,9 @@ namespace RenlaTra.AddOns.Common
 
 			if (userspecific)
 			{
-				string userOrganizationId = CrmHelper.WhoAmI(CrmHelper.InitCrmService()).UserId.ToString();
-				this.filename += "\\" + userOrganizationId + ".dat";
-				this.cacheKey += "." + userOrganizationId;
+				string userId = CrmHelper.WhoAmI(CrmHelper.InitCrmService()).UserId.ToString();
+				this.filename += "\\" + userId + ".dat";
+				this.cacheKey += "." + userId;
 			}
 			else
 				this.filename += "\\Config.dat";	

@@ -65,8 +65,8 @@ namespace RenlaTra.AddOns.Common
 			get 
 			{
 				RegistryKey localMachine = Registry.LocalMachine ;
-				using (RegistryKey IKey = localMachine.OpenSubKey("Software\\RenlaTra\\Add-Ons"))
-					return IKey.GetValue("InstallPath").ToString();
+				using (RegistryKey addOnsKey = localMachine.OpenSubKey("Software\\RenlaTra\\Add-Ons"))
+					return addOnsKey.GetValue("InstallPath").ToString();
 			}
 		}
 		#endregion
