@@ -36,12 +36,12 @@ namespace RenlaTra.ReportBuilder.Design
             {
                 //get the custom attributes
                 object[] assemblyAttributes = assembly.GetCustomAttributes(true);
-                foreach(object o1 in assemblyAttributes)
+                foreach(object assemblyAttribute in assemblyAttributes)
                 {
                     // Only assemblies that carry a DesignTemplate attribute at assembly level have
                     // their types scanned. A template class in an unmarked assembly is never
                     // listed.
-                    if (o1 is DesignTemplate)
+                    if (assemblyAttribute is DesignTemplate)
                     {
                         //loop the types (classes, interface, ...)
                         Type[] types = assembly.GetTypes();
@@ -49,25 +49,25 @@ namespace RenlaTra.ReportBuilder.Design
                         {
                             //get the custom attributes
                             object[] typeAttributes = type.GetCustomAttributes(true);
-                            foreach (object o2 in typeAttributes)
-                                if (o2 is DesignTemplate)
+                            foreach (object typeAttribute in typeAttributes)
+                                if (typeAttribute is DesignTemplate)
                                 {
                                     //template design filter by report type (a template's 0 is every report type)
-                                    if ((reportType <= 0) || (((DesignTemplate)o2).ReportType <= 0) || (reportType == ((DesignTemplate)o2).ReportType))
+                                    if ((reportType <= 0) || (((DesignTemplate)typeAttribute).ReportType <= 0) || (reportType == ((DesignTemplate)typeAttribute).ReportType))
                                     {
                                         //create the template
                                         Template template = new Template();
                                         // The title and description are looked up by the class's
                                         // short name plus a fixed key, and the attribute text is
                                         // passed as the fallback.
-                                        template.Title = Library.Captions.GetCaption(type.Name, "TemplateTitle", ((DesignTemplate)o2).Title);
-                                        template.Description = Library.Captions.GetCaption(type.Name, "TemplateDescription", ((DesignTemplate)o2).Description);
+                                        template.Title = Library.Captions.GetCaption(type.Name, "TemplateTitle", ((DesignTemplate)typeAttribute).Title);
+                                        template.Description = Library.Captions.GetCaption(type.Name, "TemplateDescription", ((DesignTemplate)typeAttribute).Description);
                                         // The namespace is prefixed to the attribute's image name,
                                         // e.g. "logo.gif" becomes
                                         // "RenlaTra.ReportBuilder.Design.logo.gif". The preview
                                         // image is used as given.
-                                        template.ImageUrl = "RenlaTra.ReportBuilder.Design." + ((DesignTemplate)o2).ImageUrl;
-                                        template.PreviewImageUrl = ((DesignTemplate)o2).PreviewImageUrl;
+                                        template.ImageUrl = "RenlaTra.ReportBuilder.Design." + ((DesignTemplate)typeAttribute).ImageUrl;
+                                        template.PreviewImageUrl = ((DesignTemplate)typeAttribute).PreviewImageUrl;
                                         template.TypeName = type.FullName;
                                         template.TypeRef = type;
                                         list.Add(template);
@@ -104,18 +104,18 @@ namespace RenlaTra.ReportBuilder.Design
             PropertyInfo[] properties = type.GetProperties();
             foreach (PropertyInfo property in properties)
             {
-                object[] presentationFieldAttributes = property.GetCustomAttributes(true);
-                DesignField presentationAttribute = null;
-                foreach (object o in presentationFieldAttributes)
+                object[] propertyAttributes = property.GetCustomAttributes(true);
+                DesignField designField = null;
+                foreach (object propertyAttribute in propertyAttributes)
                 {
                     // Only the first DesignField found on a property is used, and any further ones
                     // are ignored.
-                    if (presentationAttribute == null)
-                        presentationAttribute = o as DesignField;
+                    if (designField == null)
+                        designField = propertyAttribute as DesignField;
                 }
-                if (presentationAttribute != null)
+                if (designField != null)
                 {
-                    if (presentationAttribute.Location == location)
+                    if (designField.Location == location)
                     {
                         XmlNode xmlNode = xmlDoc.DocumentElement.AppendChild(
                                     xmlDoc.CreateElement("Field"));
@@ -125,27 +125,27 @@ namespace RenlaTra.ReportBuilder.Design
                             xmlDoc.CreateAttribute("title")).Value =
                             Library.Captions.GetCaption(
                                 type.Name,
-                                presentationAttribute.TitleLgCode,
-                                presentationAttribute.Title);
+                                designField.TitleLgCode,
+                                designField.Title);
                         xmlNode.Attributes.SetNamedItem(
                             xmlDoc.CreateAttribute("description")).Value =
                             Library.Captions.GetCaption(
                                 type.Name,
-                                presentationAttribute.DescriptionLgCode,
-                                presentationAttribute.Description);
+                                designField.DescriptionLgCode,
+                                designField.Description);
                         xmlNode.Attributes.SetNamedItem(
                             xmlDoc.CreateAttribute("type")).Value = property.PropertyType.Name;
                         // The order is passed through as written and is not used to sort; Field
                         // elements follow the order in which reflection returns the properties.
                         xmlNode.Attributes.SetNamedItem(
-                            xmlDoc.CreateAttribute("orderid")).Value = presentationAttribute.OrderId.ToString();
+                            xmlDoc.CreateAttribute("orderid")).Value = designField.OrderId.ToString();
                         xmlNode.Attributes.SetNamedItem(
-                            xmlDoc.CreateAttribute("defaultValue")).Value = presentationAttribute.DefaultValue;
+                            xmlDoc.CreateAttribute("defaultValue")).Value = designField.DefaultValue;
                         // Booleans are written as "1" or "0", not "true" or "false".
                         xmlNode.Attributes.SetNamedItem(
-                            xmlDoc.CreateAttribute("editable")).Value = presentationAttribute.Editable ? "1" : "0";
+                            xmlDoc.CreateAttribute("editable")).Value = designField.Editable ? "1" : "0";
                         xmlNode.Attributes.SetNamedItem(
-                            xmlDoc.CreateAttribute("selected")).Value = presentationAttribute.Selected ? "1" : "0";
+                            xmlDoc.CreateAttribute("selected")).Value = designField.Selected ? "1" : "0";
                     }
                 }
             }
@@ -171,11 +171,11 @@ namespace RenlaTra.ReportBuilder.Design
             Type type = GetTemplateType(typeName);
             object templateInstance = Activator.CreateInstance(type);
             //set the type parameters
-            XmlDocument xmpTypeParameter = new XmlDocument();
-            xmpTypeParameter.LoadXml(typeParameters);
+            XmlDocument xmlTypeParameters = new XmlDocument();
+            xmlTypeParameters.LoadXml(typeParameters);
             // Each child element of the parameter document must carry a name attribute that names
             // a template property. Names with no matching public property are skipped.
-            foreach (XmlNode xmlNode in xmpTypeParameter.DocumentElement.ChildNodes)
+            foreach (XmlNode xmlNode in xmlTypeParameters.DocumentElement.ChildNodes)
             {
                 //property
                 string propertyName = xmlNode.Attributes.GetNamedItem("name").Value;
@@ -192,11 +192,8 @@ namespace RenlaTra.ReportBuilder.Design
             MethodInfo templateMethod = type.GetMethod("ApplyDesign");
             if (templateMethod != null)
             {
-                object[] arguments = new object[1];
-                arguments[0] = reportDefinition;
-                object retVal = templateMethod.Invoke(templateInstance, arguments);
                 // The template's result is turned back into a string by ToString.
-                return retVal.ToString();
+                return templateMethod.Invoke(templateInstance, new object[] { reportDefinition }).ToString();
             }
             else return reportDefinition;
 
