@@ -85,8 +85,8 @@ namespace RenlaTra.ReportBuilder.Engine
             XmlDocument xmlFetchDoc = new XmlDocument();
             xmlFetchDoc.LoadXml(fetchXml);
             string sortDirection = "Ascending";
-            XmlNodeList xmlOrderNodes = xmlFetchDoc.DocumentElement.SelectNodes(".//order");
-            foreach (XmlNode xmlOrderNode in xmlOrderNodes)
+            XmlNodeList xmlFetchNodes = xmlFetchDoc.DocumentElement.SelectNodes(".//order");
+            foreach (XmlNode xmlOrderNode in xmlFetchNodes)
             {
                 if (xmlOrderNode.Name.Equals("order"))
                 {
@@ -101,8 +101,8 @@ namespace RenlaTra.ReportBuilder.Engine
                     xmlOrderNode.ParentNode.RemoveChild(xmlOrderNode);
                 }
             }
-            xmlOrderNodes = xmlFetchDoc.DocumentElement.SelectNodes(".//link-entity");
-            foreach (XmlNode xmlLinkEntityNode in xmlOrderNodes)
+            xmlFetchNodes = xmlFetchDoc.DocumentElement.SelectNodes(".//link-entity");
+            foreach (XmlNode xmlLinkEntityNode in xmlFetchNodes)
             {
                 ((XmlElement)xmlLinkEntityNode).SetAttribute("alias", xmlLinkEntityNode.Attributes.GetNamedItem("name").Value);
             }
@@ -117,9 +117,9 @@ namespace RenlaTra.ReportBuilder.Engine
             fetchClause = xmlParam.DocumentElement.FirstChild.InnerText;
 
             List<string> joinedEntity = new List<string>();
-            xmlOrderNodes = xmlFetchDoc.DocumentElement.SelectNodes(".//attribute");
+            xmlFetchNodes = xmlFetchDoc.DocumentElement.SelectNodes(".//attribute");
             int whereIndex = fetchClause.IndexOf(" where ");
-            foreach (XmlNode xmlAttrNode in xmlOrderNodes)
+            foreach (XmlNode xmlAttrNode in xmlFetchNodes)
             {
                 if (xmlAttrNode.ParentNode.Name.Equals("link-entity"))
                 {
@@ -272,10 +272,10 @@ namespace RenlaTra.ReportBuilder.Engine
             xtw.WriteElementString("CommandText", "select * from dbo.fn_GetFormatStrings()");
             xtw.WriteEndElement();
             xtw.WriteStartElement("Fields");
-            string[] CRMDataFields = { "DateFormat", "TimeFormat", "NumberLanguageCode", 
+            string[] crmDataFields = { "DateFormat", "TimeFormat", "NumberLanguageCode", 
                 "NumberFormat_0_Precision", "NumberFormat_1_Precision", "NumberFormat_2_Precision", "NumberFormat_3_Precision", "NumberFormat_4_Precision", "NumberFormat_5_Precision"
                 , "CurrencyFormat_0_Precision", "CurrencyFormat_1_Precision", "CurrencyFormat_2_Precision", "CurrencyFormat_3_Precision", "CurrencyFormat_4_Precision", "CurrencyFormat_5_Precision"};
-            foreach (string fieldName in CRMDataFields)
+            foreach (string fieldName in crmDataFields)
             {
                 xtw.WriteStartElement("Field");
                 xtw.WriteAttributeString("Name", fieldName);
@@ -327,10 +327,10 @@ namespace RenlaTra.ReportBuilder.Engine
             switch (reportType)
             {
                 case 1:
-                    BuildReportType1(xtw);
+                    BuildTableReport(xtw);
                     break;
                 case 2:
-                    BuildReportType2(xtw);
+                    BuildChartReport(xtw);
                     break;
             }
 
@@ -507,7 +507,7 @@ namespace RenlaTra.ReportBuilder.Engine
             return xmlSB.ToString();
         }
 
-        private void BuildReportType1(XmlTextWriter tw)
+        private void BuildTableReport(XmlTextWriter tw)
         {
             // Start body ***************************************************************************
             tw.WriteStartElement("Body");
@@ -676,19 +676,19 @@ namespace RenlaTra.ReportBuilder.Engine
                         tw.WriteElementString("CanGrow", XmlConvert.ToString(true));
                         string fieldExp = string.Format("Iif(IsNothing({0}), Parameters!CRM_NullValue.Value, {0})", reportCol.Expression);
                         // The format as an argument of format(): an expression without its "=", or a quoted text.
-                        string fieldExpNC = string.Empty;
+                        string formatArgument = string.Empty;
                         if (reportCol.Format.Length > 0)
                         {
-                            fieldExpNC = reportCol.Format;
-                            if (fieldExpNC.StartsWith("="))
+                            formatArgument = reportCol.Format;
+                            if (formatArgument.StartsWith("="))
                             {
-                                fieldExpNC = fieldExpNC.Substring(1);
+                                formatArgument = formatArgument.Substring(1);
                             }
                             else
                             {
-                                fieldExpNC = "\"" + fieldExpNC.Replace("\"", "'") + "\"";
+                                formatArgument = "\"" + formatArgument.Replace("\"", "'") + "\"";
                             }
-                            tw.WriteElementString("Value", string.Format("=\"{0}: \" & format({1}, {2})", reportCol.DisplayName, fieldExp, fieldExpNC));
+                            tw.WriteElementString("Value", string.Format("=\"{0}: \" & format({1}, {2})", reportCol.DisplayName, fieldExp, formatArgument));
                         }
                         else
                         {
@@ -727,18 +727,18 @@ namespace RenlaTra.ReportBuilder.Engine
                         tw.WriteElementString("Right", "Solid");
                         tw.WriteElementString("Bottom", "Solid");
                         tw.WriteEndElement();
-                        string PaddingSide = "PaddingLeft";
+                        string paddingSide = "PaddingLeft";
                         if (rightToLeft)
                         {
-                            PaddingSide = "PaddingRight";
+                            paddingSide = "PaddingRight";
                         }
                         if (groupLevel > 1)
                         {
-                            tw.WriteElementString(PaddingSide, (groupLevel * 10).ToString() + "pt");
+                            tw.WriteElementString(paddingSide, (groupLevel * 10).ToString() + "pt");
                         }
                         else
                         {
-                            tw.WriteElementString(PaddingSide, "2pt");
+                            tw.WriteElementString(paddingSide, "2pt");
                         }
                         tw.WriteEndElement();
 
@@ -761,9 +761,9 @@ namespace RenlaTra.ReportBuilder.Engine
                             tw.WriteStartElement("TableCells");
 
                             int fieldCell = 0;
-                            foreach (ReportColumn reportCol2 in reportCols)
+                            foreach (ReportColumn summaryCol in reportCols)
                             {
-                                if (!reportCol2.Grouping)
+                                if (!summaryCol.Grouping)
                                 {
                                     fieldCell++;
                                     tw.WriteStartElement("TableCell");
@@ -772,16 +772,16 @@ namespace RenlaTra.ReportBuilder.Engine
                                     tw.WriteAttributeString("Name", "GroupingSummary_" + groupLevel + "_" + fieldCell);
                                     tw.WriteElementString("ZIndex", "5");
                                     tw.WriteElementString("CanGrow", XmlConvert.ToString(true));
-                                    if (reportCol2.Summary != null && reportCol2.Summary.Length > 0)
+                                    if (summaryCol.Summary != null && summaryCol.Summary.Length > 0)
                                     {
-                                        tw.WriteElementString("Value", "=" + reportCol2.Summary + "(" + reportCol2.Expression + ")");
+                                        tw.WriteElementString("Value", "=" + summaryCol.Summary + "(" + summaryCol.Expression + ")");
                                     }
                                     else
                                     {
                                         tw.WriteElementString("Value", "");
                                     }
                                     tw.WriteStartElement("Style");
-                                    tw.WriteRaw(reportCol2.DetailsStyleXml);
+                                    tw.WriteRaw(summaryCol.DetailsStyleXml);
                                     tw.WriteElementString("FontWeight", "700");
                                     tw.WriteElementString("BackgroundColor", GetGroupRowColor(groupLevel));
                                     tw.WriteEndElement();
@@ -801,7 +801,7 @@ namespace RenlaTra.ReportBuilder.Engine
                         tw.WriteStartElement("GroupExpressions");
                         if (reportCol.Format.Length > 0)
                         {
-                            tw.WriteElementString("GroupExpression", string.Format("=format({0}, {1})", reportCol.Expression, fieldExpNC));
+                            tw.WriteElementString("GroupExpression", string.Format("=format({0}, {1})", reportCol.Expression, formatArgument));
                         }
                         else
                         {
@@ -869,7 +869,7 @@ namespace RenlaTra.ReportBuilder.Engine
             // End Table1
         }
 
-        private void BuildReportType2(XmlTextWriter tw)
+        private void BuildChartReport(XmlTextWriter tw)
         {
             // Start body ***************************************************************************
             tw.WriteStartElement("Body");
@@ -929,16 +929,16 @@ namespace RenlaTra.ReportBuilder.Engine
             tw.WriteStartElement("DataValues");
             tw.WriteStartElement("DataValue");
             XmlNode dataValuesNodes = xmlSeries.DocumentElement.FirstChild.SelectSingleNode("DataValues");
-            string fieldName1 = string.Empty;
+            string dataFieldName = string.Empty;
             string function = string.Empty;
             string expFull = string.Empty;
             foreach (XmlNode dataValueNode in dataValuesNodes.ChildNodes)
             {
-                fieldName1 = dataValueNode.Attributes.GetNamedItem("fieldname").Value.Replace(".", "_");
+                dataFieldName = dataValueNode.Attributes.GetNamedItem("fieldname").Value.Replace(".", "_");
                 function = dataValueNode.Attributes.GetNamedItem("function").Value.ToLower();
                 string format = dataValueNode.Attributes.GetNamedItem("datatype").Value;
                 string value = function.Equals("sum") ? "0" : "Parameters!CRM_NullValue.Value";
-                expFull = string.Format("{0}(Iif(IsNothing(Fields!{1}.Value), {2}, Fields!{1}.Value))", function, fieldName1, value);
+                expFull = string.Format("{0}(Iif(IsNothing(Fields!{1}.Value), {2}, Fields!{1}.Value))", function, dataFieldName, value);
                 tw.WriteElementString("Value", "=" + expFull);
             }
             tw.WriteEndElement();
@@ -953,15 +953,15 @@ namespace RenlaTra.ReportBuilder.Engine
             tw.WriteElementString("Visible", XmlConvert.ToString(true));
             if (!chartType.Equals("Column", StringComparison.InvariantCultureIgnoreCase))
             {
-                XmlNode xcNode = xmlSeries.DocumentElement.FirstChild.SelectSingleNode("CategoryValues").FirstChild;
-                string xAxisName = xcNode.InnerText.Replace(".", "_");
+                XmlNode categoryNode = xmlSeries.DocumentElement.FirstChild.SelectSingleNode("CategoryValues").FirstChild;
+                string xAxisName = categoryNode.InnerText.Replace(".", "_");
 
                 tw.WriteElementString("Position", "TopLeft");
 
-                string fieldExp1 = string.Format("Iif(IsNothing(Fields!{0}.Value), Parameters!CRM_NullValue.Value, Fields!{0}.Value)", xAxisName);
-                string fieldExp2 = string.Format("Iif(IsNothing(Fields!{0}.Value), Parameters!CRM_NullValue.Value, Fields!{0}.Value)", fieldName1);
-                string percentage = string.Format("round(100 * {1}({0})/{1}({0}, \"GridData\"), 2)", fieldExp2, function);
-                tw.WriteElementString("Value", "=" + fieldExp1 + " & \" (\" & " + percentage + " & \"%, \" & " + expFull + " & \")\"");
+                string categoryExp = string.Format("Iif(IsNothing(Fields!{0}.Value), Parameters!CRM_NullValue.Value, Fields!{0}.Value)", xAxisName);
+                string valueExp = string.Format("Iif(IsNothing(Fields!{0}.Value), Parameters!CRM_NullValue.Value, Fields!{0}.Value)", dataFieldName);
+                string percentage = string.Format("round(100 * {1}({0})/{1}({0}, \"GridData\"), 2)", valueExp, function);
+                tw.WriteElementString("Value", "=" + categoryExp + " & \" (\" & " + percentage + " & \"%, \" & " + expFull + " & \")\"");
             }
             tw.WriteEndElement();
 
@@ -975,18 +975,18 @@ namespace RenlaTra.ReportBuilder.Engine
             tw.WriteEndElement();
 
             tw.WriteStartElement("CategoryGroupings");
-            XmlNode xaNodes = xmlSeries.DocumentElement.FirstChild.SelectSingleNode("CategoryValues");
-            for (int i = xaNodes.ChildNodes.Count; i > 0; i--)
+            XmlNode categoryNodes = xmlSeries.DocumentElement.FirstChild.SelectSingleNode("CategoryValues");
+            for (int i = categoryNodes.ChildNodes.Count; i > 0; i--)
             {
-                XmlNode xaNode = xaNodes.ChildNodes[i - 1];
+                XmlNode categoryNode = categoryNodes.ChildNodes[i - 1];
                 tw.WriteStartElement("CategoryGrouping");
                 tw.WriteStartElement("DynamicCategories");
                 tw.WriteStartElement("Grouping");
                 tw.WriteAttributeString("Name", "Grouping" + i);
                 tw.WriteStartElement("GroupExpressions");
 
-                fieldName1 = xaNode.InnerText.Replace(".", "_");
-                string labelExp = string.Format("=Iif(IsNothing(Fields!{0}.Value), Parameters!CRM_NullValue.Value, Fields!{0}.Value)", fieldName1);
+                string categoryFieldName = categoryNode.InnerText.Replace(".", "_");
+                string labelExp = string.Format("=Iif(IsNothing(Fields!{0}.Value), Parameters!CRM_NullValue.Value, Fields!{0}.Value)", categoryFieldName);
                 tw.WriteElementString("GroupExpression", labelExp);
 
                 tw.WriteEndElement();
@@ -1160,20 +1160,20 @@ namespace RenlaTra.ReportBuilder.Engine
             List<ReportColumn> listCols = new List<ReportColumn>();
             // Calculate size of report and adjust relative width of columns
 
-            XmlDocument xmlDL = new XmlDocument();
+            XmlDocument xmlGridLayout = new XmlDocument();
             if (dataLayout != null && dataLayout.Length > 0)
             {
                 XmlDocument xmlLayout = new XmlDocument();
                 xmlLayout.LoadXml(dataLayout);
-                xmlDL.LoadXml(xmlLayout.FirstChild.InnerXml);
+                xmlGridLayout.LoadXml(xmlLayout.FirstChild.InnerXml);
             }
             else
             {
-                xmlDL.LoadXml(gridLayout);
+                xmlGridLayout.LoadXml(gridLayout);
             }
             int countNotSet = 0;
             int countSet = 0;
-            XmlNode xnDataFields = xmlDL.DocumentElement.FirstChild.Attributes.GetNamedItem("dataSetFields");
+            XmlNode xnDataFields = xmlGridLayout.DocumentElement.FirstChild.Attributes.GetNamedItem("dataSetFields");
             if (xnDataFields != null)
             {
                 string[] dataSets = xnDataFields.Value.Split(',');
@@ -1193,7 +1193,7 @@ namespace RenlaTra.ReportBuilder.Engine
             }
 
             // Parse the layout and get a list of columns and their size
-            foreach (XmlNode xnColumn in xmlDL.DocumentElement.FirstChild.ChildNodes)
+            foreach (XmlNode xnColumn in xmlGridLayout.DocumentElement.FirstChild.ChildNodes)
             {
                 ReportColumn col = new ReportColumn();
                 col.OrigFieldName = col.FieldName = xnColumn.Attributes.GetNamedItem("name").Value;
@@ -1370,26 +1370,26 @@ namespace RenlaTra.ReportBuilder.Engine
                         }
                     }
                 }
-                int f1st = col.Expression.IndexOf("Fields!", StringComparison.InvariantCultureIgnoreCase);
-                while (f1st >= 0)
+                int fieldStart = col.Expression.IndexOf("Fields!", StringComparison.InvariantCultureIgnoreCase);
+                while (fieldStart >= 0)
                 {
-                    int f_end = col.Expression.IndexOf(".Value", f1st, StringComparison.InvariantCultureIgnoreCase);
-                    if (f_end > f1st)
+                    int fieldEnd = col.Expression.IndexOf(".Value", fieldStart, StringComparison.InvariantCultureIgnoreCase);
+                    if (fieldEnd > fieldStart)
                     {
-                        string fldExp = col.Expression.Substring(f1st, f_end - f1st);
+                        string fldExp = col.Expression.Substring(fieldStart, fieldEnd - fieldStart);
                         if (fldExp.IndexOf(" ") == -1)
                         {
-                            for (; f1st < f_end; f1st++)
+                            for (; fieldStart < fieldEnd; fieldStart++)
                             {
-                                if (col.Expression[f1st].Equals('.'))
+                                if (col.Expression[fieldStart].Equals('.'))
                                 {
-                                    col.Expression = col.Expression.Remove(f1st, 1);
-                                    col.Expression = col.Expression.Insert(f1st, "_");
+                                    col.Expression = col.Expression.Remove(fieldStart, 1);
+                                    col.Expression = col.Expression.Insert(fieldStart, "_");
                                 }
                             }
                         }
                     }
-                    f1st = col.Expression.IndexOf("Fields!", f_end, StringComparison.InvariantCultureIgnoreCase);
+                    fieldStart = col.Expression.IndexOf("Fields!", fieldEnd, StringComparison.InvariantCultureIgnoreCase);
                 }
 
                 if (col.Expression.Length > 0)
@@ -1438,7 +1438,7 @@ namespace RenlaTra.ReportBuilder.Engine
                 {
                     if (!reportCol.Grouping && reportCol.Width == 0)
                     {
-                        reportCol.Width = (float)colsWidth;
+                        reportCol.Width = colsWidth;
                     }
                 }
             }

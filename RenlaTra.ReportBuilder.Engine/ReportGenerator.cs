@@ -156,18 +156,16 @@ namespace RenlaTra.ReportBuilder.Engine
                     string extension;
                     string encoding;
                     string mimeType;
-                    Warning[] warni = null;
+                    Warning[] warnings = null;
                     string[] streams = null;
 
                     ExecutionInfo execInfo = new ExecutionInfo();
                     ExecutionHeader execHeader = new ExecutionHeader();
                     svr.ExecutionHeaderValue = execHeader;
 
-                    string reportParams = xmlParams;
-
                     // start generating the rdl report and render it as html
                     RDLBuilder builder = new RDLBuilder();
-                    builder.ReportParams = reportParams;
+                    builder.ReportParams = xmlParams;
                     builder.ReportType = reportType;
                     builder.FetchXml = fetchXml;
                     builder.SortExpression = sortExpression;
@@ -199,9 +197,9 @@ namespace RenlaTra.ReportBuilder.Engine
                     }
                     else
                     {                        
-                        execInfo = svr.LoadReportDefinition(bytes, out warni);
+                        execInfo = svr.LoadReportDefinition(bytes, out warnings);
                         execInfo.NumPages = 1;
-                        result = svr.Render(format, deviceinfo, out extension, out mimeType, out encoding, out warni, out streams);
+                        result = svr.Render(format, deviceinfo, out extension, out mimeType, out encoding, out warnings, out streams);
 
                         execInfo = svr.GetExecutionInfo();
                         if (reportType == 2 && streams.Length > 0)
@@ -272,18 +270,18 @@ namespace RenlaTra.ReportBuilder.Engine
             WhoAmIResponse whoAmI = CRMHelper.WhoAmI(crmService);
             TargetRetrieveSystemUser targetSystemUser = new TargetRetrieveSystemUser();
             targetSystemUser.EntityId = whoAmI.UserId;
-            RetrieveRequest retrieveSystemUserRequest = new RetrieveRequest();
-            retrieveSystemUserRequest.Target = targetSystemUser;
-            retrieveSystemUserRequest.ColumnSet = new ColumnSet();
-            ((ColumnSet)retrieveSystemUserRequest.ColumnSet).Attributes = new string[] { "organizationid" };
-            RetrieveResponse retrieved = (RetrieveResponse)crmService.Execute(retrieveSystemUserRequest);
+            RetrieveRequest retrieveRequest = new RetrieveRequest();
+            retrieveRequest.Target = targetSystemUser;
+            retrieveRequest.ColumnSet = new ColumnSet();
+            ((ColumnSet)retrieveRequest.ColumnSet).Attributes = new string[] { "organizationid" };
+            RetrieveResponse retrieved = (RetrieveResponse)crmService.Execute(retrieveRequest);
             systemuser systemUser = (systemuser)retrieved.BusinessEntity;
 
             TargetRetrieveOrganization targetOrganization = new TargetRetrieveOrganization();
             targetOrganization.EntityId = systemUser.organizationid.Value;
-            retrieveSystemUserRequest.Target = targetOrganization;
-            ((ColumnSet)retrieveSystemUserRequest.ColumnSet).Attributes = new string[] { "name" };
-            retrieved = (RetrieveResponse)crmService.Execute(retrieveSystemUserRequest);
+            retrieveRequest.Target = targetOrganization;
+            ((ColumnSet)retrieveRequest.ColumnSet).Attributes = new string[] { "name" };
+            retrieved = (RetrieveResponse)crmService.Execute(retrieveRequest);
             organization org = (organization)retrieved.BusinessEntity;
 
             return org.name;
