@@ -14,11 +14,11 @@ namespace RenlaTra.ReportBuilder.Library
         /// <returns>registry key</returns>
         private static RegistryKey GetMSCRMEntry()
         {
-            RegistryKey rm = Registry.LocalMachine;
+            RegistryKey localMachine = Registry.LocalMachine;
             // Returns null when the CRM key is missing, and every property below then throws
             // NullReferenceException. The key is opened once and kept for every later read.
             if (mscrmEntry == null)
-                mscrmEntry = rm.OpenSubKey(@"Software\Microsoft\MSCRM");
+                mscrmEntry = localMachine.OpenSubKey(@"Software\Microsoft\MSCRM");
             return mscrmEntry;
         }
 
@@ -26,8 +26,8 @@ namespace RenlaTra.ReportBuilder.Library
 
         private static RegistryKey GetRenlaTraEntry()
         {
-            RegistryKey rm = Registry.LocalMachine;
-            return rm.OpenSubKey(@"Software\\RenlaTra\\Add-Ons");
+            RegistryKey localMachine = Registry.LocalMachine;
+            return localMachine.OpenSubKey(@"Software\\RenlaTra\\Add-Ons");
         }
 
         /// <summary>

@@ -45,11 +45,11 @@ namespace RenlaTra.ReportBuilder.Library
         /// <param name="message"></param>
         public static void WriteTrace(string message)
         {
-            string tv = WebConfigurationManager.AppSettings["EnableTrace"];
-            if (tv != null)
+            string traceValue = WebConfigurationManager.AppSettings["EnableTrace"];
+            if (traceValue != null)
             {
-                if (tv.Equals("true", StringComparison.InvariantCultureIgnoreCase) ||
-                     tv.Equals("1", StringComparison.InvariantCultureIgnoreCase))
+                if (traceValue.Equals("true", StringComparison.InvariantCultureIgnoreCase) ||
+                     traceValue.Equals("1", StringComparison.InvariantCultureIgnoreCase))
                 {
                     // Trace output goes to the event log as Information, and only when EnableTrace
                     // is "true" or "1" in any letter case.
@@ -64,10 +64,10 @@ namespace RenlaTra.ReportBuilder.Library
         /// <returns></returns>
         public static bool IsTraceEnabled()
         {
-            string tv = WebConfigurationManager.AppSettings["EnableTrace"];
-            return tv != null &&
-                   (tv.Equals("true", StringComparison.InvariantCultureIgnoreCase) ||
-                     tv.Equals("1", StringComparison.InvariantCultureIgnoreCase));
+            string traceValue = WebConfigurationManager.AppSettings["EnableTrace"];
+            return traceValue != null &&
+                   (traceValue.Equals("true", StringComparison.InvariantCultureIgnoreCase) ||
+                     traceValue.Equals("1", StringComparison.InvariantCultureIgnoreCase));
         }
 
         /// <summary>

@@ -19,13 +19,13 @@ namespace RenlaTra.ReportBuilder.Library
     [ParseChildren(true, "Items")]
     public class ToolBar : WebControl
     {
-        List<ToolBarButton> lstButtons;
+        List<ToolBarButton> buttons;
 
         //construtor
         #region Constructor
         public ToolBar()
         {
-            lstButtons = new List<ToolBarButton>();
+            buttons = new List<ToolBarButton>();
             // The default "mnuBar" class is used unless CssClass is changed after construction.
             CssClass = "mnuBar";
         }
@@ -40,7 +40,7 @@ namespace RenlaTra.ReportBuilder.Library
         Description("The tool bar buttons collection")]
         public List<ToolBarButton> Items
         {
-            get { return lstButtons; }
+            get { return buttons; }
         }
 
         string title;
@@ -89,7 +89,7 @@ namespace RenlaTra.ReportBuilder.Library
             writer.AddAttribute(HtmlTextWriterAttribute.Nowrap, "");
             writer.RenderBeginTag(HtmlTextWriterTag.Td);
 
-            foreach (ToolBarButton btn in lstButtons)
+            foreach (ToolBarButton btn in buttons)
             {
                 if (btn.IsSeperator)
                 {
