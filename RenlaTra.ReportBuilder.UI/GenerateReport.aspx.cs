@@ -84,9 +84,9 @@ namespace RenlaTra.ReportBuilder.UI
                 return;
             }
 
-            string formatedParams = ParseWizardParameters(Request.Form["ReportParams"]);
+            string formattedParams = ParseWizardParameters(Request.Form["ReportParams"]);
             ReportGenerator generator = new ReportGenerator();
-            generator.BuildReport(formatedParams);
+            generator.BuildReport(formattedParams);
         }
 
         private string ParseWizardParameters(string xmlParams)
@@ -115,12 +115,12 @@ namespace RenlaTra.ReportBuilder.UI
                     writer.WriteAttributeString("reportID", Request.Form["ReportID"]);
                 }
 
-                int i = 1;
+                int step = 1;
                 foreach (XmlNode node in doc.DocumentElement.ChildNodes)
                 {
                     if (node.Name.Equals("step"))
                     {
-                        switch (i)
+                        switch (step)
                         {
                             case 1://Report type
                                 writer.WriteAttributeString("reportType", node.InnerText);
@@ -144,7 +144,7 @@ namespace RenlaTra.ReportBuilder.UI
                                 writer.WriteEndElement();
                                 break;
                         }
-                        i++;
+                        step++;
                     }
                     if (node.Name.Equals("grid", StringComparison.InvariantCultureIgnoreCase))
                     {

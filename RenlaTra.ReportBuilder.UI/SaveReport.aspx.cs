@@ -40,8 +40,8 @@ namespace RenlaTra.ReportBuilder.UI
             if (Request.Params["ObjectTypeId"] != null)
             {
                 CrmProxy.Reports service = CRMHelper.InitCrmReportsService();
-                string vData = service.GetRelatedReports(1u, Int32.Parse(Request.Params["ObjectTypeId"]));
-                xsltSource.LoadXml(vData);
+                string relatedReports = service.GetRelatedReports(1u, Int32.Parse(Request.Params["ObjectTypeId"]));
+                xsltSource.LoadXml(relatedReports);
             }
             else
             {

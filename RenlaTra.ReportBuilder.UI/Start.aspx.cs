@@ -23,10 +23,10 @@ namespace RenlaTra.ReportBuilder.UI
 			XsltArgumentList param = new XsltArgumentList();
 			param.AddParam("styles","",Common.GetStylesContent());
 
-			Stream iconsStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.Start.js"); 
-            StreamReader iconsStreamReader = new StreamReader(iconsStream);
+			Stream scriptStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.Start.js"); 
+            StreamReader scriptReader = new StreamReader(scriptStream);
 			// The script text is handed to the stylesheet as a plain string parameter.
-			param.AddParam("param1", "", iconsStreamReader.ReadToEnd());
+			param.AddParam("param1", "", scriptReader.ReadToEnd());
 			param.AddParam("caption1", "", Captions.GetCaption("wzTitle"));
 
 			XmlDocument xmlDoc = new XmlDocument();

@@ -91,12 +91,12 @@ namespace RenlaTra.ReportBuilder.UI
 				#endregion
 
 				#region assign c360ReportWizard webservice to c360ReportWizardAppPool
-				using ( RegistryKey sk1 = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\MSCRM", false) )
+				using ( RegistryKey mscrmKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\MSCRM", false) )
 				{
 					// A missing MSCRM key or value throws here, and the catch below only shows the
 					// message.
-					string webSite = sk1.GetValue("WebSite").ToString();
-					string webSitePath = sk1.GetValue("WebSitePath").ToString();
+					string webSite = mscrmKey.GetValue("WebSite").ToString();
+					string webSitePath = mscrmKey.GetValue("WebSitePath").ToString();
 					// The value is expected to contain W3SVC followed by one separator, so with a
 					// site path like /LM/W3SVC/2 the site number 2 is taken.
 					string webSiteName = webSite.Substring(webSite.IndexOf(@"W3SVC")+6);
@@ -115,15 +115,15 @@ namespace RenlaTra.ReportBuilder.UI
 
 					if (!found)
 					{
-						// The first commit creates the directory in the metabase before its
-						// properties are set and the application is created on it.
+						// The directory is created in the metabase before its properties are set
+						// and the application is created on it.
 						DirectoryEntry entry = root.Children.Add(vroot, "IISWebVirtualDir");
 						entry.CommitChanges();
 						
-						FileInfo f = new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
+						FileInfo assemblyFile = new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
 						// The directory is mapped to the parent of the folder holding this
 						// assembly, which is taken as the install root.
-						entry.Properties["Path"].Value = f.Directory.Parent.FullName; //installed directory
+						entry.Properties["Path"].Value = assemblyFile.Directory.Parent.FullName; //installed directory
 						entry.Properties["AccessRead"][0] = true;
 						entry.Properties["AccessScript"][0] = true;
 
@@ -155,26 +155,24 @@ namespace RenlaTra.ReportBuilder.UI
 					System.Diagnostics.Process.Start(procInfo).Dispose();
 
 					#region isv.config.xml part
-					string isv_file = webSitePath + @"\_Resources\isv.config.xml"; 
-					if (File.Exists(isv_file))
+					string isvConfigFile = webSitePath + @"\_Resources\isv.config.xml"; 
+					if (File.Exists(isvConfigFile))
 					{
 						System.Xml.XmlDocument xDoc = new System.Xml.XmlDocument();
-						xDoc.Load(isv_file);
+						xDoc.Load(isvConfigFile);
 
 						// The WinParams value RB marks the button this installer owns, which both
 						// install and uninstall find it by, so adding it twice is avoided.
 						System.Xml.XmlNode wizBtn = xDoc.DocumentElement.SelectSingleNode(@"Root/ToolBar/Button[@WinParams='RB']");
 						if (wizBtn == null)
 						{
-							System.Xml.XmlNode node= null;
-							node = xDoc.DocumentElement.SelectSingleNode(@"Root");
+							System.Xml.XmlNode node = xDoc.DocumentElement.SelectSingleNode(@"Root");
 							if (node == null)
 							{
 								node = xDoc.DocumentElement.AppendChild(xDoc.CreateElement(@"Root"));
 							}
 
-							System.Xml.XmlNode toolBar = null;
-							toolBar = node.SelectSingleNode(@"ToolBar");
+							System.Xml.XmlNode toolBar = node.SelectSingleNode(@"ToolBar");
 							if (toolBar == null)
 							{
 								System.Xml.XmlNode areasNode = node.SelectSingleNode(@"Areas");
@@ -204,7 +202,7 @@ namespace RenlaTra.ReportBuilder.UI
 							wizBtn.Attributes.SetNamedItem(xDoc.CreateAttribute("JavaScript")).Value = String.Format(@"openStdWin('/{0}/Default.aspx', 'Search', 700, 600);", vroot);
 							wizBtn.Attributes.SetNamedItem(xDoc.CreateAttribute("WinParams")).Value = "RB";
 
-							xDoc.Save(isv_file);
+							xDoc.Save(isvConfigFile);
 						}
 					}
 					#endregion
@@ -226,10 +224,10 @@ namespace RenlaTra.ReportBuilder.UI
 
 			try
 			{
-				RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\MSCRM", false);
-				string webSite = rk.GetValue("WebSite").ToString();
-				string webSitePath = rk.GetValue("WebSitePath").ToString();
-				rk.Close();
+				RegistryKey mscrmKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\MSCRM", false);
+				string webSite = mscrmKey.GetValue("WebSite").ToString();
+				string webSitePath = mscrmKey.GetValue("WebSitePath").ToString();
+				mscrmKey.Close();
 				string webSiteName = webSite.Substring(webSite.IndexOf(@"W3SVC")+6);
 				string vroot = "c360ReportWizard";
 				DirectoryEntry root = new DirectoryEntry(string.Format("IIS://{0}/W3SVC/{1}/Root", Environment.MachineName, webSiteName));
@@ -240,13 +238,13 @@ namespace RenlaTra.ReportBuilder.UI
 
 				if (useAppPool)
 				{
-					DirectoryEntry root1 = new DirectoryEntry(string.Format("IIS://{0}/W3SVC/AppPools", Environment.MachineName));
-					foreach (DirectoryEntry child in root1.Children)
+					DirectoryEntry appPools = new DirectoryEntry(string.Format("IIS://{0}/W3SVC/AppPools", Environment.MachineName));
+					foreach (DirectoryEntry child in appPools.Children)
 					{
 						if (child.Name.Equals("c360ReportWizardAppPool", System.StringComparison.InvariantCultureIgnoreCase))
 						{
-							root1.Children.Remove(child);
-							root1.CommitChanges();
+							appPools.Children.Remove(child);
+							appPools.CommitChanges();
 							break;
 						}
 					}
@@ -254,11 +252,11 @@ namespace RenlaTra.ReportBuilder.UI
 
 				#region isv.config.xml part
 				{
-					string isv_file = webSitePath + @"\_Resources\isv.config.xml"; 
-					if (File.Exists(isv_file))
+					string isvConfigFile = webSitePath + @"\_Resources\isv.config.xml"; 
+					if (File.Exists(isvConfigFile))
 					{
 						System.Xml.XmlDocument xDoc = new System.Xml.XmlDocument();
-						xDoc.Load(isv_file);
+						xDoc.Load(isvConfigFile);
 
 						System.Xml.XmlNode node = xDoc.DocumentElement.SelectSingleNode(@"Root/ToolBar/Button[@WinParams='RB']");
 						if (node != null)
@@ -271,7 +269,7 @@ namespace RenlaTra.ReportBuilder.UI
 							{
 								toolbar.ParentNode.RemoveChild(toolbar);
 							}
-							xDoc.Save(isv_file);
+							xDoc.Save(isvConfigFile);
 						}
 					}
 				}

@@ -32,9 +32,9 @@ namespace RenlaTra.ReportBuilder.UI
 					xsltRenderer.Load(xslReader);
 				XsltArgumentList param = new XsltArgumentList();
 				param.AddParam("styles","", Common.GetStylesContent());
-				Stream iconsStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStep4_1.js"); 
-				using (StreamReader iconsStreamReader = new StreamReader(iconsStream))
-					param.AddParam("script", "", iconsStreamReader.ReadToEnd());
+				Stream scriptStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStep4_1.js"); 
+				using (StreamReader scriptReader = new StreamReader(scriptStream))
+					param.AddParam("script", "", scriptReader.ReadToEnd());
 				param.AddParam("caption1", "", Captions.GetCaption("wzStep4Title"));
 
 				param.AddParam("param1", "", Captions.GetCaption("wzStep4_1FieldNameColumn"));
@@ -72,10 +72,10 @@ namespace RenlaTra.ReportBuilder.UI
 				bar.Items.Add(new ToolBarButton("btnDown", null, Captions.GetCaption("wzStep4_1MoveDown"), @"MoveColumn(false);", Captions.GetCaption("wzStep4_1MoveDownDesc")));
 				StringBuilder stringBuilder = new StringBuilder();
 				TextWriter stringWriter = new StringWriter (stringBuilder);
-				HtmlTextWriter myHtmlTextWriter = new HtmlTextWriter(stringWriter);
+				HtmlTextWriter htmlWriter = new HtmlTextWriter(stringWriter);
 				// The toolbar is rendered to a string here because the stylesheet emits the page,
 				// so the control cannot be added to the page tree.
-				bar.RenderControl((HtmlTextWriter)myHtmlTextWriter);
+				bar.RenderControl(htmlWriter);
 				param.AddParam("toolbar", "", stringBuilder.ToString());
 
 				xsltRenderer.Transform(xmlDoc.CreateNavigator(), param, Response.OutputStream );

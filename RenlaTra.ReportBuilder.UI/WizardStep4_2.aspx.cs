@@ -32,9 +32,9 @@ namespace RenlaTra.ReportBuilder.UI
 				param.AddParam("styles","", Common.GetStylesContent());
 				// The page script is read as text and passed as the script parameter, and the
 				// stylesheet decides where it lands.
-				Stream iconsStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStep4_2.js"); 
-				using (StreamReader iconsStreamReader = new StreamReader(iconsStream))
-					param.AddParam("script", "", iconsStreamReader.ReadToEnd());
+				Stream scriptStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStep4_2.js"); 
+				using (StreamReader scriptReader = new StreamReader(scriptStream))
+					param.AddParam("script", "", scriptReader.ReadToEnd());
 				param.AddParam("caption1", "", Captions.GetCaption("wzStep4Title"));
 
 				// param1 to param8 reuse the step 4_1 column captions, and only the first three

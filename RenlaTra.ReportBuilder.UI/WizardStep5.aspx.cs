@@ -17,7 +17,7 @@ namespace RenlaTra.ReportBuilder.UI
                 string template = Request.Params["Template"];
 
                 Templates templateDesigner = new Templates();
-                XmlDocument vData = templateDesigner.GetLayoutXml(template, FieldLocation.Footer);
+                XmlDocument layoutXml = templateDesigner.GetLayoutXml(template, FieldLocation.Footer);
 
                 System.IO.Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("RenlaTra.ReportBuilder.UI.wizard.res.WizardStep3.xsl");
                 XslCompiledTransform xslt = new XslCompiledTransform();
@@ -35,7 +35,7 @@ namespace RenlaTra.ReportBuilder.UI
                 //Captions
                 xsltParams.AddParam("caption2", "", Library.Captions.GetCaption("wzStep5DisplayFooter"));
 
-                xslt.Transform(vData.CreateNavigator(), xsltParams, Response.OutputStream);
+                xslt.Transform(layoutXml.CreateNavigator(), xsltParams, Response.OutputStream);
             }
         }
     }
