@@ -73,14 +73,8 @@ namespace RenlaTra.ReportBuilder.Library
                 }
                 else //load default captions
                 {
-                    bool useDefault = false;
-                    // useDefault is always false, so this branch always loads the embedded default
-                    // captions.
-                    if (!useDefault)
-                    {
-                        doc = Utils.GetResourceData(Assembly.GetExecutingAssembly(),
-                                            "RenlaTra.ReportBuilder.Library.res.ReportBuilder.xml");
-                    }
+                    doc = Utils.GetResourceData(Assembly.GetExecutingAssembly(),
+                                        "RenlaTra.ReportBuilder.Library.res.ReportBuilder.xml");
                 }
                 // Depends on the captions path even when it does not exist, so creating the file
                 // later invalidates the cached defaults.
